@@ -124,14 +124,14 @@ namespace GalroNex.Common
 			writer.WriteStartElement(TAG_PARSE);
 			// Slot 0 holds the start delimiter and slot 1 the end one, and either may be null, in
 			// which case its element is omitted.
-			if (parseElement.parseSteps[0]!=null)
+			if (parseElement.parseDelimiters[0]!=null)
 			{
-				PageElement parseStart = (PageElement) parseElement.parseSteps[0];
+				PageElement parseStart = (PageElement) parseElement.parseDelimiters[0];
 				writeParseDelimiter(writer, TAG_START, parseStart);
 			}
-			if (parseElement.parseSteps[1]!=null)
+			if (parseElement.parseDelimiters[1]!=null)
 			{
-				PageElement parseEnd = (PageElement) parseElement.parseSteps[1];
+				PageElement parseEnd = (PageElement) parseElement.parseDelimiters[1];
 				writeParseDelimiter(writer, TAG_END, parseEnd);
 			}
 			writer.WriteEndElement();
@@ -244,7 +244,7 @@ namespace GalroNex.Common
 			{
 				// The parse flag is set whenever a parse element exists, even one with no start or
 				// end inside it.
-				element.parse = true;
+				element.isParse = true;
 				XmlNode parseStart = parseNode.SelectSingleNode(TAG_START);
 				if (parseStart!=null)
 				{
@@ -500,13 +500,13 @@ namespace GalroNex.Common
 				foreach(PageElement element in model.elements)
 				{
 					// If both group and multiple are set, group wins.
-					if (!element.group && !element.multiple) {
+					if (!element.isGroup && !element.isMultiple) {
 						writer.WriteStartElement(TAG_ELEMENT);
 						writer.WriteAttributeString( TAG_NAME, element.name);
 						writer.WriteElementString( TAG_VALUE, element.text);
 						writer.WriteEndElement();					
 					}
-					else if (element.group)
+					else if (element.isGroup)
 					{
 						writeGroupValues(writer, element);
 					}

@@ -31,7 +31,7 @@ namespace GalroNex.Designer
 			if(_models!=null) {_currentModel=_models[_model];_currentDocument=_currentModel.doc;}
 			else _currentModel=null;
 			Repopulate();}}
-		public bool modified=false;
+		public bool scriptChanged=false;
 		private bool prepareNavigation=false;
 
 		private int _model=0;
@@ -65,7 +65,7 @@ namespace GalroNex.Designer
 		public void NewScript()
 		{
 			this.Nodes.Clear();
-			modified=false;
+			scriptChanged=false;
 			prepareNavigation=false;
 		}
 
@@ -105,7 +105,7 @@ namespace GalroNex.Designer
 			// Groups come only from an explicit selection. Images are refused.
 			if(_currentDocument.selection.type != "None")
 			{
-				modified = true;
+				scriptChanged = true;
 				var element=new PageElement(_currentDocument.selection);
 				if (element.element!=null)
 				{
@@ -134,7 +134,7 @@ namespace GalroNex.Designer
 		internal void AddElement(IHTMLElement currentElement)
 		{
 			if(_currentModel==null || _pageNode==null) return;
-			modified=true;
+			scriptChanged=true;
 			PageElement newelement=null;
 			if(_currentDocument.selection.type != "None")
 			{
@@ -425,7 +425,7 @@ namespace GalroNex.Designer
 
 		protected void menuSet(Object sender, System.EventArgs args)
 		{
-			modified=true;
+			scriptChanged=true;
 			// The element built by Create is overwritten right away. Only the constructor result
 			// is kept, and every model-level setting is copied from the old element, so a new
 			// selection changes the position only.
@@ -440,8 +440,8 @@ namespace GalroNex.Designer
 			cur.isMultiple=old.isMultiple;
 			cur.isParse=old.isParse;
 			cur.parseDelimiters=old.parseDelimiters;
-			cur.parseStart=old.parseStart;
-			cur.parseEnd=old.parseEnd;
+			cur.isParseStart=old.isParseStart;
+			cur.isParseEnd=old.isParseEnd;
 			selectedNode.pageElement=cur;
             _currentModel.replaceElement(old, cur);
 			// Any anchor belongs to the old position, so it is dropped after the replacement. This
@@ -454,14 +454,14 @@ namespace GalroNex.Designer
 		protected void menu1stPageGo(Object sender, System.EventArgs args)
 		{
 			prepareNavigation=false;
-			_currentModel.currentDocumentModel = _currentModel.documentModels;
-			((Designer)_webBrowser1.FindForm()).NavigateWithModel(_currentModel.documentModels);
+			_currentModel.queryUrl = _currentModel.url;
+			((Designer)_webBrowser1.FindForm()).NavigateWithModel(_currentModel.url);
 		}
 		protected void menuNavigationLinkGo(Object sender, System.EventArgs args)
 		{
 			prepareNavigation=true;
 			_currentModel.Calculate();
-			_currentModel.currentDocumentModel = _currentModel.documentModels;
+			_currentModel.queryUrl = _currentModel.url;
 			((Designer)_webBrowser1.FindForm()).preparingNavigation = true;
 			((Designer)_webBrowser1.FindForm()).NavigateWithModel(null);
 			// The flags are set and the model is computed before the click. The page load that the
@@ -495,7 +495,7 @@ namespace GalroNex.Designer
 
 		protected void menuSetNavigation(Object sender, System.EventArgs args)
 		{
-			modified=true;
+			scriptChanged=true;
 			PageElement enavigationElement=new PageElement(_currentDocument.selection);
 			_currentModel.nextElementFilter=null;
 			_currentModel.SetNavigation(enavigationElement);
@@ -562,7 +562,7 @@ namespace GalroNex.Designer
 
 		protected void menuSetMultiple(Object sender, System.EventArgs args)
 		{
-			modified=true;
+			scriptChanged=true;
 			PageElement cur=new PageElement(_currentDocument.selection);;
 			PageElement parent=((ElementTreeNode)selectedNode.Parent).pageElement;
 			// A second instance that is the same DOM element as its parent adds nothing, so it is
@@ -577,34 +577,34 @@ namespace GalroNex.Designer
 		}
 		protected void menuSetFieldStart(Object sender, System.EventArgs args)
 		{
-			modified=true;
+			scriptChanged=true;
 			PageElement cur=new PageElement(_currentDocument.selection);
-			cur.parseStart=true;
+			cur.isParseStart=true;
 			cur.name=selectedNode.Text;
 			selectedNode.pageElement=cur;
 			((ElementTreeNode)selectedNode.Parent).pageElement.parseDelimiters[0]=cur;
 		}
 		protected void menuSetFieldEnd(Object sender, System.EventArgs args)
 		{
-			modified=true;
+			scriptChanged=true;
 			PageElement cur=new PageElement(_currentDocument.selection);
-			cur.parseEnd=true;
+			cur.isParseEnd=true;
 			cur.name=selectedNode.Text;
 			selectedNode.pageElement=cur;
 			((ElementTreeNode)selectedNode.Parent).pageElement.parseDelimiters[1]=cur;
 		}
 		protected void menuSetTextStart(Object sender, System.EventArgs args)
 		{
-			modified=true;
+			scriptChanged=true;
 			PageElement cur=new PageTextElement(_currentDocument.selection);
-			cur.parseStart=true;
+			cur.isParseStart=true;
 			cur.name=selectedNode.Text;
 			selectedNode.pageElement=cur;
 			((ElementTreeNode)selectedNode.Parent).pageElement.parseDelimiters[0]=cur;
 		}
 		protected void menuSetTextEnd(Object sender, System.EventArgs args)
 		{
-			modified=true;
+			scriptChanged=true;
 			PageElement cur=new PageTextElement(_currentDocument.selection);
 			PageElement parent=((ElementTreeNode)selectedNode.Parent).pageElement;
 			// Only the text end delimiter is checked for containment. The other three setters
@@ -614,7 +614,7 @@ namespace GalroNex.Designer
 				MessageBox.Show("A parse delimiter must be inside the element. Please select again.","Set Parse delimiter",MessageBoxButtons.OK,MessageBoxIcon.Information);
 				return;
 			}
-			cur.parseEnd=true;
+			cur.isParseEnd=true;
 			cur.name=selectedNode.Text;
 			selectedNode.pageElement=cur;
 			((ElementTreeNode)selectedNode.Parent).pageElement.parseDelimiters[1]=cur;
@@ -628,7 +628,7 @@ namespace GalroNex.Designer
                 return;
             }
 
-            modified = true;
+            scriptChanged = true;
 
             PageElement anchor = null;
             ElementTreeNode node;
@@ -707,7 +707,7 @@ namespace GalroNex.Designer
 
         protected void menuSelectAnchor(Object sender, System.EventArgs args)
         {
-            modified = true;
+            scriptChanged = true;
             ElementTreeNode parentNode = (ElementTreeNode)selectedNode.Parent;
             
             bool worked = parentNode.pageElement.AddAnchor(selectedNode.pageElement);
@@ -732,7 +732,7 @@ namespace GalroNex.Designer
 
         protected void menuRemoveAnchor(Object sender, System.EventArgs args)
         {
-            modified = true;
+            scriptChanged = true;
             PageElement oldanchor = selectedNode.pageElement.anchorElement;
             selectedNode.xtype &= ~PageElementType.ANCHOR;
             selectedNode.SetIcon();
@@ -757,7 +757,7 @@ namespace GalroNex.Designer
 			{
 				if(this.SelectedNode.Nodes.Count==0 || MessageBox.Show("All children nodes will be deleted!","Remove",MessageBoxButtons.OKCancel,MessageBoxIcon.Warning) == DialogResult.OK)
 				{
-					modified=true;
+					scriptChanged=true;
 					// Matching elements in the other variants are removed first, while the current
 					// element can still serve as the key for FindMatchingElement.
 					foreach(PageModel m in _models)
@@ -778,7 +778,7 @@ namespace GalroNex.Designer
 		protected void menuShowAllMultiple(Object sender, System.EventArgs args)
 		{
 			Cursor.Current = Cursors.WaitCursor;
-			modified=true;
+			scriptChanged=true;
 			selectedNode.pageElement.CalculateAllMultiple();
 			_currentModel.Calculate();
 			_currentModel.Realize();
@@ -789,7 +789,7 @@ namespace GalroNex.Designer
 		protected void menuHideAllMultiple(Object sender, System.EventArgs args)
 		{
 			Cursor.Current = Cursors.WaitCursor;
-			modified=true;
+			scriptChanged=true;
 			//remove existing nodes
 			for(int i=selectedNode.Nodes.Count-1;i>=0;i--)
 			{
@@ -810,7 +810,7 @@ namespace GalroNex.Designer
 		}
 		protected void menuPageMultiple(Object sender, System.EventArgs args)
 		{
-			modified=true;
+			scriptChanged=true;
 			if(selectedNode.Is(PageElementType.MULTIPLE))
 			{
 				// Turning off page Multiple drops the navigation from the model and removes the
@@ -832,7 +832,7 @@ namespace GalroNex.Designer
 		
 		protected void menuMultiple(Object sender, System.EventArgs args)
 		{
-			modified=true;
+			scriptChanged=true;
 			if(selectedNode.isMultiple)
 			{
 				selectedNode.isMultiple=false;
@@ -854,7 +854,7 @@ namespace GalroNex.Designer
 		}
 		protected void menuLink(Object sender, System.EventArgs args)
 		{
-			modified=true;
+			scriptChanged=true;
 			// The element is swapped in the parent's own collection at the same index, so order is
 			// kept. If the element is not found there (index -1), only the icon is refreshed.
 			int index=selectedNode.pageElement.parent.IndexOf(selectedNode.pageElement);
@@ -886,7 +886,7 @@ namespace GalroNex.Designer
 		
 		protected void menuParse(Object sender, System.EventArgs args)
 		{
-			modified=true;
+			scriptChanged=true;
 			if(selectedNode.isParse)
 			{
 				selectedNode.isParse=false;
@@ -924,10 +924,10 @@ namespace GalroNex.Designer
                 {
                     if (el != null)
                     {
-                        if (el.parseStart) 
+                        if (el.isParseStart) 
                             start = el;
                         
-                        if (el.parseEnd)
+                        if (el.isParseEnd)
                             end = el;
                     }
                 }

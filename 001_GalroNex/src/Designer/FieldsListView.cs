@@ -47,21 +47,21 @@ namespace GalroNex.Designer
             ListViewItem item;
             string valueText;
             if(parent==null)
-                item = new ListViewItem(element.Name);
+                item = new ListViewItem(element.name);
             else
-                item = new ListViewItem(parent.Name+"."+element.Name);
+                item = new ListViewItem(parent.name+"."+element.name);
             try
             {
-                if(!element.Multiple||element.Children==null||element.Children.Count==0)
+                if(!element.isMultiple||element.multipleElements==null||element.multipleElements.Count==0)
                 {
-                    valueText = element.ValueText;
+                    valueText = element.text;
                     item.SubItems.Add(valueText); 
                 }
                 else
                 {
-                    foreach(PageElement item1 in element.Children)
+                    foreach(PageElement item1 in element.multipleElements)
                     {
-                        valueText = item1.ValueText;
+                        valueText = item1.text;
                         item.SubItems.Add(valueText); 
                     }
                 }
@@ -89,14 +89,14 @@ namespace GalroNex.Designer
 
 			ListViewItem item;
 
-            foreach(PageElement element in pageModel.Elements)
+            foreach(PageElement element in pageModel.elements)
             {
-				if(!element.IsGroup)
+				if(!element.isGroup)
 				{
 					item  = CreateItem(null, element);
 					item.UseItemStyleForSubItems=false;
 					item.Tag  = element;
-					if(element.Multiple)
+					if(element.isMultiple)
 					{
 						// Adds headers until every sub-item has a column. An item with 4 sub-items
 						// shown under 2 columns adds "Value 2" and "Value 3".
@@ -108,9 +108,9 @@ namespace GalroNex.Designer
 					continue;
 				}
 
-				if(element.Multiple)
+				if(element.isMultiple)
 				{
-					if(element.Children!=null && element.Children.Count>0)
+					if(element.multipleElements!=null && element.multipleElements.Count>0)
 					{
 						// add groups
 						int j=0;
@@ -120,14 +120,14 @@ namespace GalroNex.Designer
 						int count = this.Columns.Count;
 						// Needs one column per group plus the name column. With 3 groups and 2
 						// columns, "Value 2" and "Value 3" are added.
-						for(int z=0; z<(element.Children.Count+1-count);z++)
+						for(int z=0; z<(element.multipleElements.Count+1-count);z++)
 							this.Columns.Add("Value "+(z+count), 200, HorizontalAlignment.Left);
 
-						foreach(PageElement group in element.Children)
+						foreach(PageElement group in element.multipleElements)
 						{
 							if(j==0)
 							{	// first group
-								foreach(PageElement childElement in group.Elements)
+								foreach(PageElement childElement in group.groupElements)
 								{
 									item  = CreateItem(element, childElement);
 									item.UseItemStyleForSubItems=false;
@@ -140,9 +140,9 @@ namespace GalroNex.Designer
 								// Values are matched to rows by position, so each later group must
 								// list its elements in the same order as the first group.
 								int i=0;
-								foreach(PageElement childElement in group.Elements)
+								foreach(PageElement childElement in group.groupElements)
 								{
-									string valueText = childElement.ValueText; // may throw exception if the element removed
+									string valueText = childElement.text; // may throw exception if the element removed
 									this.Items[index+i].SubItems.Add(valueText);
 									i++;
 								}
@@ -155,7 +155,7 @@ namespace GalroNex.Designer
 
 				// Covers plain groups and multiple groups without children: one row per element,
 				// labelled "group.element".
-				foreach(PageElement childElement in element.Elements)
+				foreach(PageElement childElement in element.groupElements)
 				{
 					item  = CreateItem(element, childElement);
 					item.UseItemStyleForSubItems=false;
@@ -169,7 +169,7 @@ namespace GalroNex.Designer
         {
             // Tag holds the PageElement, so editing the label renames the element itself.
             PageElement item = (PageElement)Items[e.Item].Tag;
-            item.Name = e.Label;
+            item.name = e.Label;
         }
         
 		private void listViewFields_MouseHover(object sender, System.EventArgs e)

@@ -117,7 +117,7 @@ namespace GalroNex.Designer
 			else
 				Crypto.RemoveAllFiles();
 
-			Password.Pass=null;
+			Password.password=null;
 			Password.UserLocked = false;
 		}
 	}
