@@ -550,6 +550,8 @@ namespace GalroNex.Designer
 
 				splitter.Visible = true;
 				currentMode = MODE_DESIGNING;
+				if (groupObjects == null)
+					CreateModel();
 			}
 			else if (newMode == MODE_RECORDING)
 			{
@@ -579,6 +581,8 @@ namespace GalroNex.Designer
 				designMenu.Visible = false;
 				splitter.Visible = false;
 
+				if (currentMode != MODE_RECORDING)
+					recordedPath.Clear();
 				currentMode = MODE_RECORDING;
 			}
 		}
