@@ -22,13 +22,140 @@ namespace GalroNex.Common
 		public RecordedPath recordedPath = new RecordedPath();
 		public int maxPages;
 
-		public void Realize() { throw new NotImplementedException(); }
-		public void Calculate() { throw new NotImplementedException(); }
-		public void addElement(PageElement element) { throw new NotImplementedException(); }
-		public void replaceElement(PageElement oldElement, PageElement newElement) { throw new NotImplementedException(); }
-		public void SetNavigation(PageElement area) { throw new NotImplementedException(); }
-		public bool NeedNavigationInfo() { throw new NotImplementedException(); }
-		public void SetNextElementFilter(PageElement link) { throw new NotImplementedException(); }
-		public PageElement FindMatchingElement(PageModel model, PageElement element) { throw new NotImplementedException(); }
+		/// <summary>
+		/// Finds every element again in doc (a document just loaded), then the navigation area, its
+		/// links and the chosen one, and computes the values.
+		/// </summary>
+		public void Realize()
+		{
+			foreach (PageElement element in elements)
+				element.Realize(doc);
+			if (navigationElement != null)
+			{
+				navigationElement.Locate(doc);
+				PageElement filter = nextElementFilter;
+				SetNavigation(navigationElement);
+				if (filter != null)
+				{
+					// The chosen link is known by its text (it moves when links are added before it
+					// on later pages), an image link by its steps.
+					PageElement chosen = null;
+					foreach (PageElement link in nextpageElementsArray)
+						if (!string.IsNullOrEmpty(filter.name) ? link.name == filter.name : SameSteps(link.steps, filter.steps))
+						{
+							chosen = link;
+							break;
+						}
+					if (chosen != null)
+						SetNextElementFilter(chosen);
+					else
+						nextpageElementsArray.Clear();
+				}
+			}
+			Calculate();
+		}
+
+		public void Calculate()
+		{
+			foreach (PageElement element in elements)
+				element.Calculate();
+		}
+
+		public void addElement(PageElement element)
+		{
+			elements.Add(element);
+		}
+
+		/// <summary>
+		/// Puts newElement in oldElement's place (the model's elements or a group's).
+		/// </summary>
+		public void replaceElement(PageElement oldElement, PageElement newElement)
+		{
+			ElementArray array = oldElement.parent;
+			array[array.IndexOf(oldElement)] = newElement;
+		}
+
+		/// <summary>
+		/// Keeps the area and the links in it: the A holding the area, or the A elements with an
+		/// href inside it. Null clears the navigation.
+		/// </summary>
+		public void SetNavigation(PageElement area)
+		{
+			navigationElement = area;
+			nextpageElementsArray.Clear();
+			if (area == null)
+			{
+				nextElementFilter = null;
+				return;
+			}
+			if (area.element == null)
+				return;
+			IHTMLElement enclosing = PageElement.EnclosingLink(area.element);
+			if (enclosing != null)
+			{
+				AddLink(enclosing);
+				return;
+			}
+			foreach (IHTMLElement a in ((IHTMLDocument2)area.element.document).all)
+				if (a.tagName == "A" && area.element.contains(a) && PageElement.EnclosingLink(a) == a)
+					AddLink(a);
+		}
+
+		private void AddLink(IHTMLElement a)
+		{
+			PageElement link = new PageElement();
+			link.SetElement(a);
+			link.name = link.text;
+			nextpageElementsArray.Add(link);
+		}
+
+		/// <summary>
+		/// True while there are several links and none has been chosen.
+		/// </summary>
+		public bool NeedNavigationInfo()
+		{
+			return nextpageElementsArray.Count > 1 && nextElementFilter == null;
+		}
+
+		public void SetNextElementFilter(PageElement link)
+		{
+			nextElementFilter = link;
+			nextpageElementsArray.Clear();
+			nextpageElementsArray.Add(link);
+		}
+
+		/// <summary>
+		/// The element of this variant with the name of element (from model), in the group of the
+		/// same name, or among the top elements when element is not in a group.
+		/// </summary>
+		public PageElement FindMatchingElement(PageModel model, PageElement element)
+		{
+			ElementArray array = elements;
+			if (element.parent != model.elements)
+			{
+				array = null;
+				foreach (PageElement group in model.elements)
+					if (group.groupElements == element.parent)
+						foreach (PageElement mine in elements)
+							if (mine.isGroup && mine.name == group.name)
+								array = mine.groupElements;
+				if (array == null)
+					return null;
+			}
+			foreach (PageElement mine in array)
+				if (mine.name == element.name)
+					return mine;
+			return null;
+		}
+
+		private static bool SameSteps(StepArray a, StepArray b)
+		{
+			if (a.Count != b.Count)
+				return false;
+			for (int i = 0; i < a.Count; i++)
+				if (a[i].tag != b[i].tag || a[i].oneUpSeqno != b[i].oneUpSeqno)
+					return false;
+			return true;
+		}
 	}
 }

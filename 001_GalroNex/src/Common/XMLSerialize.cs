@@ -212,8 +212,10 @@ namespace GalroNex.Common
 			// Read the step nodes and append them to the element
 			foreach (XmlNode sn in stepNodeList)
 			{
-				// Every step must have both tag and seqno children.
-				Step stp = new Step(sn.SelectSingleNode( TAG_TAG ).InnerXml, (int) XmlConvert.ToInt16( sn.SelectSingleNode( TAG_SEQNO ).InnerXml ) );
+				// Every step must have a seqno child. A step going up has no tag child (writeSteps
+				// leaves an empty tag out) and gets an empty tag back.
+				XmlNode tagNode = sn.SelectSingleNode( TAG_TAG );
+				Step stp = new Step(tagNode==null?"":tagNode.InnerXml, (int) XmlConvert.ToInt16( sn.SelectSingleNode( TAG_SEQNO ).InnerXml ) );
 				pe.steps.Add( stp );			
 			}
 			// Only link and plain elements carry parse delimiters and anchors. Reading them calls
@@ -250,14 +252,14 @@ namespace GalroNex.Common
 				{
 					PageElement pe = readElement(parseStart);
 					pe.isParseStart = true;
-					element.parseSteps[0] = pe;
+					element.parseDelimiters[0] = pe;
 				}
 				XmlNode parseEnd = parseNode.SelectSingleNode(TAG_END);
 				if (parseEnd!=null)
 				{
 					PageElement pe = readElement(parseEnd);
 					pe.isParseEnd = true;
-					element.parseSteps[1]=pe;
+					element.parseDelimiters[1]=pe;
 				}
 			}
 		}
@@ -571,6 +573,7 @@ namespace GalroNex.Common
 			try {
 				// Find all instances of the value files that are in the designer
 				string[] files = Directory.GetFiles(Constants.DataDirectory, scriptName+".*.val");
+				Array.Sort(files); // name order, .000 first: other systems do not list files sorted
 				// The first file processed supplies the whole document, and each later file
 				// contributes only its page.
 				if (files.Length>1) {
