@@ -135,14 +135,20 @@ namespace AxSHDocVw
 			return true;
 		}
 
+		int topNavigations = 0;
+
 		// A navigation of the whole page; historyTarget is the history entry stepped to, or -1 for
 		// a new one.
 		void NavigateTop(HistoryEntry entry, int historyTarget)
 		{
 			if (!AskSinks(entry.url, entry.postData, entry.headers, null))
 				return;
+			// A later navigation of the page stops this one, as in IE.
+			int number = ++topNavigations;
 			Post(delegate
 			{
+				if (number != topNavigations)
+					return;
 				HTMLDocumentClass doc = LoadDocument(entry, null, null);
 				if (historyTarget < 0)
 				{

@@ -190,7 +190,7 @@ namespace GalroNex.Designer
 			this.label3.AutoSize = true;
 			this.label3.Location = new Point(0, 4);
 			this.linkBox = new Panel();
-			this.linkBox.Bounds = new Rectangle(204, 4, 300, 22);
+			this.linkBox.Bounds = new Rectangle(400, 4, 300, 22);
 			this.linkBox.Controls.Add(this.label3);
 			LinkLabelLinkClickedEventHandler[] linkHandlers = { linkLabelVariant1_LinkClicked, linkLabelVariant2_LinkClicked, linkLabelVariant3_LinkClicked,
 				linkLabelVariant4_LinkClicked, linkLabelVariant5_LinkClicked, linkLabelVariant6_LinkClicked, linkLabelVariant7_LinkClicked,
@@ -211,16 +211,16 @@ namespace GalroNex.Designer
 			this.maxPagesLabel1 = new Label();
 			this.maxPagesLabel1.Text = "Max pages";
 			this.maxPagesLabel1.AutoSize = true;
-			this.maxPagesLabel1.Location = new Point(510, 8);
+			this.maxPagesLabel1.Location = new Point(206, 8);
 			this.maxPages = new NumericUpDown();
 			this.maxPages.Minimum = 1;
 			this.maxPages.Maximum = 1000;
 			this.maxPages.Value = 10;
-			this.maxPages.Bounds = new Rectangle(580, 4, 60, 22);
+			this.maxPages.Bounds = new Rectangle(270, 4, 50, 22);
 			this.maxPagesLabel2 = new Label();
 			this.maxPagesLabel2.Text = "next pages";
 			this.maxPagesLabel2.AutoSize = true;
-			this.maxPagesLabel2.Location = new Point(644, 8);
+			this.maxPagesLabel2.Location = new Point(324, 8);
 			this.designMenu = new Panel();
 			this.designMenu.Dock = DockStyle.Top;
 			this.designMenu.Height = 30;
