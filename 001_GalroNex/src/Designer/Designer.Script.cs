@@ -239,7 +239,12 @@ namespace GalroNex.Designer
 
 		private void menuSave_Click(object sender, System.EventArgs e)
 		{
-			if (!documentLoaded() || !filterGrid.Validate())
+			if (!documentLoaded())
+				return;
+			// The grid takes a current cell only once it has a window, which it gets when the
+			// Fields tab is first shown.
+			IntPtr gridWindow = filterGrid.Handle;
+			if (!filterGrid.Validate())
 				return;
 			SaveFileDialog dialog = new SaveFileDialog();
 			dialog.Title = "Save Script";
