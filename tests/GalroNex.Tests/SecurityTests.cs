@@ -4,28 +4,17 @@ using System.Windows.Forms;
 using System.Xml;
 using GalroNex.Common;
 using GalroNex.Designer;
-using Microsoft.Win32;
 using Xunit;
 
 namespace GalroNex.Tests
 {
-	[Collection("Settings")]
-	public class SecurityTests : IDisposable
+	public class SecurityTests : TempSettings
 	{
 		const string SCRIPT = "<?xml version=\"1.0\" encoding=\"utf-8\"?><script><url>http://example.com/news</url></script>";
-		readonly string root = Path.Combine(Path.GetTempPath(), "GalroNexSecurity" + Guid.NewGuid().ToString("N"));
-		readonly string key = @"Software\GalroNexTests\" + Guid.NewGuid().ToString("N");
-		readonly string[] saved = new string[3];
-		static readonly string[] vars = { "GALRONEX_DATA", "GALRONEX_SCRIPTS", "GALRONEX_SETTINGS_KEY" };
 		readonly string scripts, news, shop, filter;
 
 		public SecurityTests()
 		{
-			for (int i = 0; i < vars.Length; i++)
-				saved[i] = Environment.GetEnvironmentVariable(vars[i]);
-			Environment.SetEnvironmentVariable("GALRONEX_DATA", Path.Combine(root, "data"));
-			Environment.SetEnvironmentVariable("GALRONEX_SCRIPTS", Path.Combine(root, "scripts"));
-			Environment.SetEnvironmentVariable("GALRONEX_SETTINGS_KEY", key);
 			Password.password = null;
 			scripts = Constants.SCRIPT_FOLDER;
 			news = Path.Combine(scripts, "news.map");
@@ -36,13 +25,10 @@ namespace GalroNex.Tests
 			File.WriteAllText(filter, "<FilterDataSet />");
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			Password.password = null;
-			Registry.CurrentUser.DeleteSubKeyTree(key, false);
-			for (int i = 0; i < vars.Length; i++)
-				Environment.SetEnvironmentVariable(vars[i], saved[i]);
-			Directory.Delete(root, true);
+			base.Dispose();
 		}
 
 		// Fills the named text boxes of a shown dialog and clicks the named button, as the user does.
