@@ -9,14 +9,12 @@ namespace GalroNex.Common
 	public class Connection
 	{
 		/// <summary>
-		/// True when some network interface is up. Linux reports a working loopback interface's
-		/// state as unknown, so for it anything but down counts.
+		/// True when some network interface other than the loopback one is up.
 		/// </summary>
 		public static bool Connect()
 		{
 			foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
-				if (ni.OperationalStatus == OperationalStatus.Up
-					|| (ni.NetworkInterfaceType == NetworkInterfaceType.Loopback && ni.OperationalStatus != OperationalStatus.Down))
+				if (ni.OperationalStatus == OperationalStatus.Up && ni.NetworkInterfaceType != NetworkInterfaceType.Loopback)
 					return true;
 			return false;
 		}
