@@ -103,15 +103,13 @@ namespace AxSHDocVw
 				NavigateTop(history[historyIndex + 1], historyIndex + 1);
 		}
 
-		// A URL typed or given by the program: absolute as it is, else relative to the page shown,
-		// else a web address.
+		// A URL typed or given by the program: absolute as it is when the control can load it, else
+		// a web address ("host:port/path" and "www.site/path" as typed in IE's address box).
 		string Absolute(string url)
 		{
 			Uri uri;
-			if (Uri.TryCreate(url, UriKind.Absolute, out uri))
+			if (Uri.TryCreate(url, UriKind.Absolute, out uri) && (uri.Scheme == "http" || uri.Scheme == "https" || uri.IsFile || uri.Scheme == "about"))
 				return uri.AbsoluteUri;
-			if (document.url.StartsWith("http") || document.url.StartsWith("file"))
-				return document.Resolve(url);
 			return "http://" + url;
 		}
 
@@ -317,7 +315,9 @@ namespace AxSHDocVw
 			segments.Clear();
 			StringBuilder sb = new StringBuilder();
 			AddSegments(document, sb);
-			view.Text = sb.ToString();
+			// Mono's text box paints a selection on a line holding tabs with the wrong characters:
+			// the view shows the cells' tabs as spaces (one for one, so offsets stay the page text's).
+			view.Text = sb.ToString().Replace('\t', ' ');
 			view.Select(0, 0);
 		}
 
@@ -407,6 +407,11 @@ namespace AxSHDocVw
 			TakeSelection();
 			Segment segment;
 			HTMLElementClass element = ElementAtPoint(e.Location, out segment);
+			Console.Error.WriteLine("DBG up " + e.Location + " idx=" + view.GetCharIndexFromPosition(e.Location) + " down=" + mouseDownIndex + " sel=" + view.SelectionLength + " el=" + element.outerHTML.Substring(0, Math.Min(60, element.outerHTML.Length)));
+			for (int i = 93; i < 125; i++) Console.Error.Write(i + ":" + view.Text[i] + ":" + view.GetPositionFromCharIndex(i).X + " ");
+			Console.Error.WriteLine();
+			for (int x = 0; x < 130; x += 4) Console.Error.Write(x + "->" + view.GetCharIndexFromPosition(new Point(x, e.Y)) + " ");
+			Console.Error.WriteLine();
 			if (e.Button == MouseButtons.Right)
 			{
 				IDocHostUIHandler host = FindForm() as IDocHostUIHandler;
