@@ -407,11 +407,6 @@ namespace AxSHDocVw
 			TakeSelection();
 			Segment segment;
 			HTMLElementClass element = ElementAtPoint(e.Location, out segment);
-			Console.Error.WriteLine("DBG up " + e.Location + " idx=" + view.GetCharIndexFromPosition(e.Location) + " down=" + mouseDownIndex + " sel=" + view.SelectionLength + " el=" + element.outerHTML.Substring(0, Math.Min(60, element.outerHTML.Length)));
-			for (int i = 93; i < 125; i++) Console.Error.Write(i + ":" + view.Text[i] + ":" + view.GetPositionFromCharIndex(i).X + " ");
-			Console.Error.WriteLine();
-			for (int x = 0; x < 130; x += 4) Console.Error.Write(x + "->" + view.GetCharIndexFromPosition(new Point(x, e.Y)) + " ");
-			Console.Error.WriteLine();
 			if (e.Button == MouseButtons.Right)
 			{
 				IDocHostUIHandler host = FindForm() as IDocHostUIHandler;
