@@ -396,6 +396,9 @@ namespace mshtml
 				return value;
 			if (name == "value" && node.Name == "select")
 				return SelectValue();
+			// An input's checked state, as IE gives it: true or false.
+			if (name == "checked" && node.Name == "input")
+				return isChecked;
 			string v = Attribute(name);
 			// As IE does, href, src and action come back absolute unless flag 2 asks for the text as written.
 			if (v != null && (lFlags & 2) == 0 && (name == "href" || name == "src" || name == "action"))
@@ -412,6 +415,11 @@ namespace mshtml
 				value = v;
 				if (node.Name == "input")
 					node.SetAttributeValue("value", v);
+				doc.Rerender();
+			}
+			else if (name == "checked" && node.Name == "input")
+			{
+				isChecked = Convert.ToBoolean(AttributeValue);
 				doc.Rerender();
 			}
 			else if (name == "value" && node.Name == "select")

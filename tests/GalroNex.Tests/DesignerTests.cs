@@ -23,7 +23,7 @@ namespace GalroNex.Tests
 
 		public DesignerTests()
 		{
-			Page("search.html", "<form action=\"result.html\"><input type=\"text\" name=\"q\" value=\"pear\"> <input type=\"submit\" name=\"go\" value=\"Find\"></form>");
+			Page("search.html", "<form action=\"result.html\"><input type=\"text\" name=\"q\" value=\"pear\"> <input type=\"radio\" name=\"size\" value=\"s\" checked> <input type=\"radio\" name=\"size\" value=\"l\"> <input type=\"submit\" name=\"go\" value=\"Find\"></form>");
 			Page("result.html", "<h2>Result</h2><table><tr><td>Kiwi</td><td>3 USD</td></tr><tr><td>Lime</td><td>4 USD</td></tr></table>");
 			File.WriteAllText(Path.Combine(root, "frames.html"), "<html><frameset cols=\"50%,50%\"><frame src=\"search.html\"><frame src=\"result.html\"></frameset></html>");
 			designer = new Designer();
@@ -106,6 +106,8 @@ namespace GalroNex.Tests
 			// The user types a word, presses the submit (the mouse-down marks it) and the form goes.
 			IHTMLElement submit = Element("INPUT", "go");
 			Element("INPUT", "q").setAttribute("value", "kiwi");
+			foreach (IHTMLElement radio in Document.all.Cast<IHTMLElement>().Where(e => (string)e.getAttribute("name") == "size"))
+				radio.setAttribute("checked", (string)radio.getAttribute("value") == "l");
 			typeof(Designer).GetField("toRecHTMLElement", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(designer, submit);
 			typeof(Designer).GetField("toRecHTMLElementTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(designer, DateTime.Now);
 			submit.click();
@@ -117,8 +119,8 @@ namespace GalroNex.Tests
 			PageModel[] models = (PageModel[])Field("groupObjects");
 			RecordedPathLeg[] legs = models[0].recordedPath.GetLegs();
 			Assert.Equal(Url("search.html"), legs[0].url);
-			Assert.Equal(new[] { "q" }, legs[1].inptNames);
-			Assert.Equal(new[] { "kiwi" }, legs[1].inptValues);
+			Assert.Equal(new[] { "q", "size" }, legs[1].inptNames);
+			Assert.Equal(new[] { "kiwi", "l" }, legs[1].inptValues);
 			Assert.Equal("go", legs[1].submitName);
 
 			string script = Path.Combine(Constants.SCRIPT_FOLDER, "fruit.map");
@@ -126,7 +128,7 @@ namespace GalroNex.Tests
 			Call("NewScript", true);
 			Call("OpenFile", script, true);
 			WaitFor(() => designer.currentMode == Designer.MODE_DESIGNING);
-			Assert.Contains("q=kiwi", Document.url);
+			Assert.Contains("q=kiwi&size=l", Document.url);
 			Assert.Equal("Kiwi", ((PageModel[])Field("groupObjects"))[0].elements[0].text);
 			Assert.Equal("Kiwi", tree.Nodes[0].Nodes[0].Text);
 		}

@@ -97,6 +97,9 @@ namespace GalroNex.Designer
 
 		private void RecordNavigation(IHTMLDocument2 document, string URL, int Flags, string TargetFrameName, object PostData, string Headers)
 		{
+			// A frame loading with its page, with no click of the user's behind it, is no leg.
+			if (document == null)
+				return;
 			IHTMLElement form = toRecHTMLElement;
 			while (form != null && form.tagName != "FORM")
 				form = form.parentElement;
@@ -122,8 +125,10 @@ namespace GalroNex.Designer
 			{
 				string name = (string)child.getAttribute("name");
 				string type = ((string)child.getAttribute("type") ?? "").ToLower();
+				// A checkbox or radio counts only when checked, with its value.
 				if ((child.tagName == "INPUT" || child.tagName == "SELECT" || child.tagName == "TEXTAREA") && !string.IsNullOrEmpty(name)
-					&& type != "submit" && type != "image" && type != "button" && type != "reset")
+					&& type != "submit" && type != "image" && type != "button" && type != "reset"
+					&& (type != "checkbox" && type != "radio" || (bool)child.getAttribute("checked")))
 				{
 					names.Add(name);
 					values.Add((string)child.getAttribute("value"));
@@ -218,7 +223,16 @@ namespace GalroNex.Designer
 				{
 					string name = (string)el.getAttribute("name");
 					int i = leg.inptNames == null ? -1 : Array.IndexOf(leg.inptNames, name);
-					if (i >= 0 && el.tagName != "FORM")
+					string type = ((string)el.getAttribute("type") ?? "").ToLower();
+					if (type == "checkbox" || type == "radio")
+					{
+						// Checked when its name was recorded with its value.
+						bool chosen = false;
+						for (int k = 0; k < leg.inptNames.Length; k++)
+							chosen |= leg.inptNames[k] == name && leg.inptValues[k] == (string)el.getAttribute("value");
+						el.setAttribute("checked", chosen);
+					}
+					else if (i >= 0 && el.tagName != "FORM")
 						el.setAttribute("value", leg.inptValues[i]);
 					if (el.tagName == "INPUT" && (leg.submitName != null ? leg.submitName == name : el.outerHTML == leg.submitHtml))
 						submit = el;
