@@ -151,6 +151,10 @@ namespace GalroNex.Tests
 
 			Assert.Equal(new[] { "Row.Widget", "Widget", "Gadget", "Gizmo" }, Row(list, 0));
 			Assert.Equal(new[] { "Row.Price: 12.50 EUR", "Price: 12.50 EUR", "Price: 3.20 EUR", "Price: 7.00 EUR" }, Row(list, 1));
+			// The instances are copies: a field renamed since reaches them when the values are computed.
+			group.groupElements[0].name = "Name";
+			model.Calculate();
+			Assert.Equal("Row.Name", Row(new FieldsListView { PageModel = model }, 0)[0]);
 			model.doc = Load(SHOP.Replace("<table>", "<table><tr><td>Doohickey</td><td>1.00 EUR</td></tr>"));
 			model.Realize();
 			tree.currentModel = 0;

@@ -55,10 +55,18 @@ namespace GalroNex.Common
 			Calculate();
 		}
 
+		/// <summary>
+		/// Computes the values. The shown instances of a multiple are found again first: they are
+		/// copies, and follow the element's fields (names, links, parse) as they are now.
+		/// </summary>
 		public void Calculate()
 		{
 			foreach (PageElement element in elements)
+			{
+				if (element.multipleElements.Count > 0)
+					element.CalculateAllMultiple();
 				element.Calculate();
+			}
 		}
 
 		public void addElement(PageElement element)

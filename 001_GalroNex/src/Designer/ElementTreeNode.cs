@@ -31,7 +31,8 @@ namespace GalroNex.Designer
 			public bool isMultiple
 			{
 				get { return pageElement != null && pageElement.isMultiple; }
-				set { pageElement.isMultiple = value; }
+				// An element that is no longer multiple keeps no instances.
+				set { pageElement.isMultiple = value; if (!value) pageElement.multipleElements.Clear(); }
 			}
 
 			public bool isParse
@@ -93,6 +94,25 @@ namespace GalroNex.Designer
 				}
 			}
 			node.pageElement.name = e.Label;
+			// The shown instances of a multiple hold copies of the names: they and their nodes follow.
+			ElementTreeNode owner = node.isMultiple ? node : node.Parent as ElementTreeNode;
+			if (owner != null && owner.pageElement != null)
+			{
+				int field = owner == node ? -1 : owner.pageElement.groupElements.IndexOf(node.pageElement);
+				int n = 0;
+				foreach (ElementTreeNode record in owner.Nodes)
+					if (record.Is(PageElementType.MULTIPLE_RECORD))
+					{
+						n++;
+						if (field < 0)
+							record.Text = (record.pageElement.name = e.Label) + " " + n;
+						else
+						{
+							record.pageElement.groupElements[field].name = e.Label;
+							record.Nodes[field].Text = e.Label;
+						}
+					}
+			}
 			((Designer)_webBrowser1.FindForm()).GetFilterGrid().RenameElement(oldName, e.Label, node.isGroup);
 			scriptChanged = true;
 		}

@@ -893,10 +893,9 @@ namespace GalroNex.Designer
 				selectedNode.xtype &= ~PageElementType.PARSE;
 				for(int i=selectedNode.Nodes.Count-1;i>=0;i--)
 				{
-					// Parse nodes are found by their "*Parse" label prefix. Nodes rebuilt by
-					// showParse are labelled "*P Start" and "*P End", which this prefix does not
-					// match.
-					if(selectedNode.Nodes[i].Text.StartsWith("*Parse")) 
+					// Parse nodes are found by their role, so the "*P Start" and "*P End" nodes
+					// rebuilt by showParse go as well as the "*Parse" ones added here.
+					if(((ElementTreeNode)selectedNode.Nodes[i]).Is(PageElementType.PARSE_START|PageElementType.PARSE_END)) 
 						selectedNode.Nodes[i].Remove();
 				}
 				selectedNode.pageElement.Select();
