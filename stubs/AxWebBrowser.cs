@@ -357,6 +357,12 @@ namespace AxSHDocVw
 		HTMLElementClass ElementAtPoint(Point p, out Segment segment)
 		{
 			string text = view.Text;
+			// Mono finds no position in an empty view: the page's body is under the mouse.
+			if (text.Length == 0)
+			{
+				segment = segments[0];
+				return (HTMLElementClass)segment.doc.body;
+			}
 			int index = view.GetCharIndexFromPosition(p);
 			Point at = view.GetPositionFromCharIndex(index);
 			// Mono gives the nearest caret place: the character under the point may be the one before.

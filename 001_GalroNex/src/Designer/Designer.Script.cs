@@ -58,6 +58,9 @@ namespace GalroNex.Designer
 						model.queryUrl = documentObject.url;
 					}
 					treeView.onDocumentComplete(withModel);
+					// The tree shows the first variant after realizing them all: back to the one shown.
+					if (withModel)
+						treeView.currentModel = currentVariant;
 					ShowValues();
 				}
 			}
