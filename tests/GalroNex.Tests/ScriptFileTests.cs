@@ -6,36 +6,14 @@ using System.Windows.Forms;
 using System.Xml;
 using GalroNex.Common;
 using GalroNex.Designer;
-using Microsoft.Win32;
 using mshtml;
 using Xunit;
 using static GalroNex.Tests.PageModelTests;
 
 namespace GalroNex.Tests
 {
-	[Collection("Settings")]
-	public class ScriptFileTests : IDisposable
+	public class ScriptFileTests : TempSettings
 	{
-		readonly string root = Path.Combine(Path.GetTempPath(), "GalroNexScript" + Guid.NewGuid().ToString("N"));
-		readonly string key = @"Software\GalroNexTests\" + Guid.NewGuid().ToString("N");
-		static readonly string[] vars = { "GALRONEX_DATA", "GALRONEX_SETTINGS_KEY" };
-		readonly string[] saved = vars.Select(Environment.GetEnvironmentVariable).ToArray();
-
-		public ScriptFileTests()
-		{
-			Directory.CreateDirectory(root);
-			Environment.SetEnvironmentVariable("GALRONEX_DATA", Path.Combine(root, "data"));
-			Environment.SetEnvironmentVariable("GALRONEX_SETTINGS_KEY", key);
-		}
-
-		public void Dispose()
-		{
-			Registry.CurrentUser.DeleteSubKeyTree(key, false);
-			for (int i = 0; i < vars.Length; i++)
-				Environment.SetEnvironmentVariable(vars[i], saved[i]);
-			Directory.Delete(root, true);
-		}
-
 		// Two variants: the first with a recorded path, a multiple group with a parsed field, a
 		// link, an anchored field, the next page with its chosen link and maxpages.
 		static PageModel[] Script(IHTMLDocument2 doc)
