@@ -613,23 +613,6 @@ namespace mshtml
 			this.list = list;
 		}
 
-		public int length { get { return list.Count; } }
-
-		// By position (name an int), or by name or id (name a string): the element when one
-		// matches, a collection when several do, or the index-th match when index is an int.
-		public object item(object name, object index)
-		{
-			if (name is int)
-				return (int)name < list.Count ? list[(int)name] : null;
-			string s = Convert.ToString(name);
-			List<IHTMLElement> matches = list.FindAll(e => ((HTMLElementClass)e).Attribute("id") == s || ((HTMLElementClass)e).Attribute("name") == s);
-			if (index is int)
-				return (int)index < matches.Count ? matches[(int)index] : null;
-			if (matches.Count == 0)
-				return null;
-			return matches.Count == 1 ? (object)matches[0] : new HTMLElementCollectionClass(matches);
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return list.GetEnumerator();

@@ -36,8 +36,6 @@ namespace mshtml
 
 	public interface IHTMLElementCollection : IEnumerable
 	{
-		int length { get; }
-		object item(object name, object index);
 	}
 
 	public interface IHTMLSelectionObject

@@ -282,7 +282,7 @@ namespace GalroNex.Tests
 		{
 			IHTMLDocument2 doc = Load(SHOP + "<p id=\"empty\"></p>");
 			Assert.Null(PageElement.Create(doc.selection));
-			Assert.Throws<ArgumentException>(() => PageElement.Create((IHTMLElement)doc.all.item("empty", null)));
+			Assert.Throws<ArgumentException>(() => PageElement.Create(doc.all.Cast<IHTMLElement>().Last()));
 		}
 
 		[Theory]
