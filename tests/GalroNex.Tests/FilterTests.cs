@@ -121,15 +121,30 @@ namespace GalroNex.Tests
 		}
 
 		[Fact]
-		public void RenameElementChangesOnlyTheGroupOrTheFieldPartOfDottedNames()
+		public void RenameElementChangesATopLevelNameOrTheGroupOrTheFieldPartOfDottedNames()
 		{
 			Start("news.title", "news.price", "shop.title", "title", "a.b.title");
 
 			grid.RenameElement("title", "headline", false);
 			grid.RenameElement("news", "paper", true);
 
-			Assert.Equal(new[] { "paper.headline", "paper.price", "shop.headline", "title", "a.b.title" },
+			Assert.Equal(new[] { "paper.headline", "paper.price", "shop.headline", "headline", "a.b.title" },
 				Table.Cast<FilterRow>().Select(r => r.FieldName));
+		}
+
+		[Fact]
+		public void NumericOrAValuelessOperationClearsTheValueOfTheRowChangedOnly()
+		{
+			Start("title", "price");
+			foreach (FilterRow row in Table)
+				row.Value = "pp";
+
+			((FilterRow)Table.Rows[1]).Numeric = true;
+			Assert.Equal(new[] { "OR|False|title||pp", "OR|True|price||" }, Rows());
+
+			((FilterRow)Table.Rows[1]).Value = "5";
+			((FilterRow)Table.Rows[1]).Operation = "Changed";
+			Assert.Equal(new[] { "OR|False|title||pp", "OR|True|price|Changed|" }, Rows());
 		}
 	}
 }

@@ -167,7 +167,10 @@ namespace GalroNex.Designer
 
         private void onAfterLabelEdit(object sender, LabelEditEventArgs e)
         {
-            // Tag holds the PageElement, so editing the label renames the element itself.
+            // Tag holds the PageElement, so editing the label renames the element itself. A
+            // cancelled edit has no label.
+            if(e.Label==null)
+                return;
             PageElement item = (PageElement)Items[e.Item].Tag;
             item.name = e.Label;
         }

@@ -337,39 +337,16 @@ namespace GalroNex.Designer
 			else if(e.Column.ColumnName.Equals("Numeric"))
 			{
 				// Switching a row to numeric while its value is not an integer clears that value.
-				// The row is found by matching its Value text.
 				if((bool)e.ProposedValue && !PageElement.IsValidInteger((string)e.Row.ItemArray[4]))
-				{
-					string v = (string)e.Row.ItemArray[4];
-
-					foreach(FilterRow row in filterTable.Rows)
-					{
-						if(row.Value==v)
-						{
-							row.Value="";
-							break;
-						}
-					}
-				}
+					((FilterRow)e.Row).Value="";
 			}
 			else if(e.Column.ColumnName.Equals("Operation"))
 			{
-				// Changed, New Items and Removed Items take no value, so any value is cleared. The
-				// row is found by matching its Value text.
+				// Changed, New Items and Removed Items take no value, so any value is cleared.
 				if((string)e.ProposedValue=="Changed"
 					|| (string)e.ProposedValue=="New Items"
 					|| (string)e.ProposedValue=="Removed Items")
-				{
-					string v = (string)e.Row.ItemArray[4];
-					foreach(FilterRow row in filterTable.Rows)
-					{
-						if(row.Value==v)
-						{
-							row.Value="";
-							break;
-						}
-					}
-				}
+					((FilterRow)e.Row).Value="";
 			}
 		}
         
@@ -460,8 +437,8 @@ namespace GalroNex.Designer
 		}
 
 		/// <summary>
-		/// Only "group.element" names are touched. isGroup renames the part before the dot,
-		/// otherwise the part after it. Names without exactly one dot stay unchanged.
+		/// A top-level field's name is renamed whole. In "group.element" names, isGroup renames the
+		/// part before the dot, otherwise the part after it.
 		/// </summary>
 		public void RenameElement(string oldName, string newName, bool isGroup)
 		{
@@ -470,7 +447,9 @@ namespace GalroNex.Designer
             foreach(FilterRow row in filterTable.Rows)
 			{
 				name = row.FieldName.Split('.');
-				if(name.Length==2)
+				if(name.Length==1 && !isGroup && name[0]==oldName)
+					row.FieldName = newName;
+				else if(name.Length==2)
 				{
 					if(isGroup)
 					{
