@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using GalroNex.Common;
 using GalroNex.Designer;
@@ -257,6 +258,40 @@ namespace GalroNex.Tests
 			Assert.Equal(new[] { "Next" }, Tree(model).Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
 			model.SetNavigation(null);
 			Assert.True(model.navigationElement == null && model.nextElementFilter == null && model.nextpageElementsArray.Count == 0);
+		}
+
+		[Fact]
+		public void AreaWithoutALinkIsNoNavigationButALastPageKeepsTheArea()
+		{
+			PageModel model = Model(SHOP);
+			model.SetNavigation(new PageElement(SelectAround(model.doc, "Shop", "H1")));
+			Assert.Null(model.navigationElement);
+
+			PageElement area = new PageElement(SelectAround(model.doc, "Next", "DIV"));
+			model.SetNavigation(area);
+			model.doc = Load(SHOP.Replace(NAV, "<div id=\"nav\">End</div>"));
+			model.Realize();
+			Assert.Same(area, model.navigationElement);
+			Assert.Empty(model.nextpageElementsArray);
+		}
+
+		[Fact]
+		public void CancelledOrEmptyRenamesKeepTheName()
+		{
+			PageModel model = Model(SHOP);
+			ElementTreeView tree = Tree(model);
+			Select(model.doc, "Gadget");
+			tree.AddElement(null);
+			tree.CreateControl();
+			tree.SelectedNode = tree.Nodes[0].Nodes[0];
+			typeof(ElementTreeView).GetMethod("menuRename", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { null, null });
+			NodeLabelEditEventArgs empty = new NodeLabelEditEventArgs(tree.Nodes[0].Nodes[0], "");
+			typeof(TreeView).GetMethod("OnAfterLabelEdit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { empty });
+			FieldsListView list = new FieldsListView { PageModel = model };
+			typeof(ListView).GetMethod("OnAfterLabelEdit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { new LabelEditEventArgs(0) });
+
+			Assert.True(empty.CancelEdit);
+			Assert.Equal("Gadget", model.elements[0].name);
 		}
 
 		[Fact]

@@ -33,8 +33,10 @@ namespace GalroNex.Common
 			if (navigationElement != null)
 			{
 				navigationElement.Locate(doc);
-				PageElement filter = nextElementFilter;
-				SetNavigation(navigationElement);
+				PageElement area = navigationElement, filter = nextElementFilter;
+				SetNavigation(area);
+				// A page with no link in the area (the last page) keeps the area for the next one.
+				navigationElement = area;
 				if (filter != null)
 				{
 					// The chosen link is known by its text (it moves when links are added before it
@@ -85,11 +87,11 @@ namespace GalroNex.Common
 
 		/// <summary>
 		/// Keeps the area and the links in it: the A holding the area, or the A elements with an
-		/// href inside it. Null clears the navigation.
+		/// href inside it. An area with no link in it is no navigation. Null clears the navigation.
 		/// </summary>
 		public void SetNavigation(PageElement area)
 		{
-			navigationElement = area;
+			navigationElement = null;
 			nextpageElementsArray.Clear();
 			if (area == null)
 			{
@@ -100,13 +102,13 @@ namespace GalroNex.Common
 				return;
 			IHTMLElement enclosing = PageElement.EnclosingLink(area.element);
 			if (enclosing != null)
-			{
 				AddLink(enclosing);
-				return;
-			}
-			foreach (IHTMLElement a in ((IHTMLDocument2)area.element.document).all)
-				if (a.tagName == "A" && area.element.contains(a) && PageElement.EnclosingLink(a) == a)
-					AddLink(a);
+			else
+				foreach (IHTMLElement a in ((IHTMLDocument2)area.element.document).all)
+					if (a.tagName == "A" && area.element.contains(a) && PageElement.EnclosingLink(a) == a)
+						AddLink(a);
+			if (nextpageElementsArray.Count > 0)
+				navigationElement = area;
 		}
 
 		private void AddLink(IHTMLElement a)

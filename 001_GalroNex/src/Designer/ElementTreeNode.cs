@@ -79,9 +79,12 @@ namespace GalroNex.Designer
 		private void onAfterLabelEdit(object sender, NodeLabelEditEventArgs e)
 		{
 			this.LabelEdit = false;
-			// A null label means the edit ended with no change.
-			if (e.Label == null)
+			// A null label means the edit ended with no change; an empty name is refused the same way.
+			if (string.IsNullOrEmpty(e.Label))
+			{
+				e.CancelEdit = true;
 				return;
+			}
 			ElementTreeNode node = (ElementTreeNode)e.Node;
 			string oldName = node.pageElement.name;
 			// The same element in the other variants is renamed too, while the old name still finds it.

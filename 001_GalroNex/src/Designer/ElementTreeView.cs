@@ -556,6 +556,8 @@ namespace GalroNex.Designer
             else if (_currentModel.navigationElement == null ||
                 _currentModel.navigationElement.element == null)
 			{
+				if(_navigationNode!=null)
+					_navigationNode.Nodes.Clear();
 				MessageBox.Show("Your selection does not appear to have any elements that navigate to the next page. Plese try different selection.", "Set Navigation", MessageBoxButtons.OK, MessageBoxIcon.Information);
 			}
 		}
