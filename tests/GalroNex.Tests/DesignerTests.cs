@@ -131,13 +131,30 @@ namespace GalroNex.Tests
 			Assert.Contains("q=kiwi&size=l", Document.url);
 			Assert.Equal("Kiwi", ((PageModel[])Field("groupObjects"))[0].elements[0].text);
 			Assert.Equal("Kiwi", tree.Nodes[0].Nodes[0].Text);
+			// Save validates the filter of the opened script first.
+			Assert.True(((FilterGrid)Field("filterGrid")).Validate());
+		}
+
+		[Fact]
+		public void RecordingStartsAtThePageShown()
+		{
+			Browse("search.html");
+			Call("SwitchMode", Designer.MODE_RECORDING);
+			Element("INPUT", "go").click();
+			WaitFor(() => Document.url.Contains("result.html"));
+
+			RecordedPathLeg[] legs = ((RecordedPath)Field("recordedPath")).GetLegs();
+			Assert.Equal(Url("search.html"), legs[0].url);
+			Assert.Contains("result.html?q=pear", legs[1].url);
 		}
 
 		[Fact]
 		public void VariantsAreAddedAsCopiesOfTheFirstAndRemoved()
 		{
-			Browse("result.html");
 			Call("SwitchMode", Designer.MODE_DESIGNING);
+			// With no page there is no variant to choose.
+			Assert.False(((Panel)Field("linkBox")).Visible);
+			Browse("result.html");
 			ElementTreeView tree = (ElementTreeView)Field("treeView");
 			tree.AddElement(Document.all.Cast<IHTMLElement>().First(e => e.innerText == "Lime"));
 			designer.AddVariant();

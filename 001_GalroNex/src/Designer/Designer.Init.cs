@@ -21,6 +21,9 @@ namespace GalroNex.Designer
 			normalFont = panelFields.Font;
 			smallFont = new Font(normalFont.FontFamily, normalFont.Size - 1);
 			panelFields.Font = smallFont;
+			// The grid keeps its rows in step with the table only once it has a window, so it gets
+			// one before any row is added (the Fields tab may never be shown).
+			IntPtr gridWindow = filterGrid.Handle;
 			filterGrid.Init();
 
 			// Advise the browser's events to this window (BeforeNavigate, FrameBeforeNavigate).
@@ -191,6 +194,7 @@ namespace GalroNex.Designer
 			this.label3.Location = new Point(0, 4);
 			this.linkBox = new Panel();
 			this.linkBox.Bounds = new Rectangle(400, 4, 300, 22);
+			this.linkBox.Visible = false;
 			this.linkBox.Controls.Add(this.label3);
 			LinkLabelLinkClickedEventHandler[] linkHandlers = { linkLabelVariant1_LinkClicked, linkLabelVariant2_LinkClicked, linkLabelVariant3_LinkClicked,
 				linkLabelVariant4_LinkClicked, linkLabelVariant5_LinkClicked, linkLabelVariant6_LinkClicked, linkLabelVariant7_LinkClicked,

@@ -258,9 +258,6 @@ namespace GalroNex.Designer
 		{
 			if (!documentLoaded())
 				return;
-			// The grid takes a current cell only once it has a window, which it gets when the
-			// Fields tab is first shown.
-			IntPtr gridWindow = filterGrid.Handle;
 			if (!filterGrid.Validate())
 				return;
 			SaveFileDialog dialog = new SaveFileDialog();

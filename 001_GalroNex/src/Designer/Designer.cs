@@ -581,8 +581,14 @@ namespace GalroNex.Designer
 				designMenu.Visible = false;
 				splitter.Visible = false;
 
+				// The recorded path starts at the page shown, if there is one (a discarded script's
+				// page is being cleared).
 				if (currentMode != MODE_RECORDING)
+				{
 					recordedPath.Clear();
+					if (currentMode != MODE_DESIGNING && documentObject != null && documentObject.url != "about:blank")
+						recordedPath.AddLeg(documentObject.url, null, null);
+				}
 				currentMode = MODE_RECORDING;
 			}
 		}
