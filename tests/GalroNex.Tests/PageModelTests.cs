@@ -241,6 +241,57 @@ namespace GalroNex.Tests
 			});
 		}
 
+		// Runs a menu command of the tree on the node, as its context menu does; a message box it
+		// shows is closed.
+		static void Menu(ElementTreeView tree, TreeNode node, string command)
+		{
+			typeof(ElementTreeView).GetField("selectedNode", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tree, node);
+			Timer closer = new Timer { Interval = 100 };
+			closer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.Close());
+			closer.Start();
+			typeof(ElementTreeView).GetMethod(command, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { null, null });
+			closer.Dispose();
+		}
+
+		[Fact]
+		public void AnchorSetAgainFromSeveralImagesReplacesTheFieldsAnchorAndIsRemovedBesideParseNodes()
+		{
+			PageModel model = Model(SHOP.Replace("<img src=\"dot.gif\" alt=\"dot\"> <img src=\"dot.gif\" alt=\"dot\">", "<img src=\"star.gif\" alt=\"star\">"));
+			ElementTreeView tree = Tree(model);
+			Select(model.doc, "Gadget");
+			tree.AddElement(null);
+			TreeNode field = tree.Nodes[0].Nodes[0];
+			Select(model.doc, "Special offers");
+			Menu(tree, field, "menuSetAnchor");
+			SelectAround(model.doc, "Special offers", "DIV");
+			Menu(tree, field.Nodes[0], "menuSetAnchor");
+			Assert.Equal(new[] { "Anchor", "*Anchor 0", "*Anchor 1" }, field.Nodes.Cast<TreeNode>().Select(n => n.Text));
+			Menu(tree, field.Nodes[2], "menuSelectAnchor");
+
+			PageElement anchor = model.elements[0].anchorElement;
+			Assert.Equal("http://site.test/star.gif", ((PageImageElement)anchor).imageSrc);
+			Assert.Same(anchor, ((ElementTreeView.ElementTreeNode)field.Nodes.Cast<TreeNode>().Single()).pageElement);
+			Menu(tree, field, "menuParse");
+			Menu(tree, field, "menuRemoveAnchor");
+			Assert.Null(model.elements[0].anchorElement);
+			Assert.Equal(new[] { "*Parse Start", "*Parse End" }, field.Nodes.Cast<TreeNode>().Select(n => n.Text));
+		}
+
+		[Fact]
+		public void NavigationSetOnAVariantWithoutOneShowsItsNextPageNode()
+		{
+			PageModel first = Model(SHOP), second = Model(SHOP);
+			first.SetNavigation(new PageElement(Select(first.doc, "Next")));
+			ElementTreeView tree = Tree(first, second);
+			tree.currentModel = 1;
+			Select(second.doc, "Next");
+
+			typeof(ElementTreeView).GetMethod("SetNavigation", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, null);
+
+			TreeNode next = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Next Page");
+			Assert.Equal(new[] { "Next" }, next.Nodes.Cast<TreeNode>().Select(n => n.Text));
+		}
+
 		[Fact]
 		public void NextPageLinksNeedAChoiceThatIsFoundAgainOnTheNextPage()
 		{

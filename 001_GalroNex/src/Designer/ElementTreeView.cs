@@ -647,14 +647,16 @@ namespace GalroNex.Designer
             // anchor taken from the selection.
             if (curArray.Count > 1)
             {
+                // The candidates go under the field, also when Set was chosen on its Anchor node.
+                TreeNode candidatesNode = selectedNode.Is(PageElementType.ANCHOR_ELEMENT) ? selectedNode.Parent : selectedNode;
                 for (int i = 0; i < curArray.Count; i++)
                 {
                     // The leading "*" stops these labels from being edited in onBeforeLabelEdit.
                     node = new ElementTreeNode("*Anchor " + i, curArray[i], PageElementType.ANCHOR_CANDIDATE);
                     node.xtype = PageElementType.ANCHOR_CANDIDATE;
-                    selectedNode.Nodes.Add(node);
+                    candidatesNode.Nodes.Add(node);
                 }
-                selectedNode.Expand();
+                candidatesNode.Expand();
 
                 MessageBox.Show("There are several images in your selection. Please select one of them as an anchor.", "Set Anchor",
                                 MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -716,10 +718,10 @@ namespace GalroNex.Designer
             if (worked)
             {
                 // All ANCHOR_CANDIDATE siblings are removed, including the chosen one, once the
-                // anchor is accepted. The loop runs backward so removals don't shift the indexes
-                // still to visit.
+                // anchor is accepted, and so is the Anchor node of an anchor it replaces. The loop
+                // runs backward so removals don't shift the indexes still to visit.
                 for (int i = parentNode.Nodes.Count - 1; i >= 0; i--)
-                    if ((((ElementTreeNode)parentNode.Nodes[i]).xtype & PageElementType.ANCHOR_CANDIDATE) > 0)
+                    if ((((ElementTreeNode)parentNode.Nodes[i]).xtype & (PageElementType.ANCHOR_CANDIDATE | PageElementType.ANCHOR_ELEMENT)) > 0)
                         parentNode.Nodes[i].Remove();
 
                 parentNode.pageElement.anchorElement.name = "Anchor";
@@ -741,9 +743,9 @@ namespace GalroNex.Designer
             if (oldanchor != null)
             {
                 // Only the child that holds the old anchor element is removed, matched by Equals.
-                // Other children stay.
+                // Other children stay, parse nodes with no element among them.
                 for (int i = selectedNode.Nodes.Count - 1; i >= 0; i--)
-                    if (((ElementTreeNode)selectedNode.Nodes[i]).pageElement.Equals(oldanchor))
+                    if (oldanchor.Equals(((ElementTreeNode)selectedNode.Nodes[i]).pageElement))
                     {
                         selectedNode.Nodes[i].Remove();
                         break;
@@ -816,10 +818,11 @@ namespace GalroNex.Designer
 			if(selectedNode.Is(PageElementType.MULTIPLE))
 			{
 				// Turning off page Multiple drops the navigation from the model and removes the
-				// Next Page node. _navigationNode keeps pointing at the removed node.
+				// Next Page node.
 				selectedNode.xtype &= ~PageElementType.MULTIPLE;
 				_currentModel.SetNavigation(null);
 				_navigationNode.Remove();
+				_navigationNode=null;
 			}
 			else
 			{
@@ -1007,6 +1010,7 @@ namespace GalroNex.Designer
 			_pageNode.model=_currentModel;
 			
 			this.Nodes.Add(_pageNode);
+			_navigationNode=null;
 			if(_currentModel.navigationElement!=null)
 			{
 				_navigationNode=new ElementTreeNode("Next Page",_currentModel.navigationElement,PageElementType.NAVIGATION_ELEMENT);

@@ -806,16 +806,18 @@ namespace x2 {
 
             if (list.Count > 1)
             {
-                // there are more than one image/text in the selection
+                // there are more than one image/text in the selection; the candidates go under the
+                // field, also when Set was chosen on its anchor node (1024)
+                TreeNode candidatesNode = this.currentNode.Is(1024L) ? this.currentNode.Parent : this.currentNode;
                 for (int i = 0; i < list.Count; i++)
                 {
                     // Several images give "*" candidate nodes numbered from 0, e.g. three images
                     // give Anchor 0 to Anchor 2. Each is picked later by menuSelectAnchor.
                     ElementTreeNode anchorNode = new ElementTreeNode("*Anchor " + i, list[i], 2048L);
                     anchorNode.x15 = 2048L;
-                    this.currentNode.Nodes.Add(anchorNode);
+                    candidatesNode.Nodes.Add(anchorNode);
                 }
-                this.currentNode.Expand();
+                candidatesNode.Expand();
                 MessageBox.Show("There are several images in your selection. Please select one of them as an anchor.", "Set Anchor", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             else if (list.Count == 1)
@@ -880,10 +882,10 @@ namespace x2 {
             if (added)
             {
                 // All candidate nodes (2048) are removed, iterating backwards, once one is
-                // accepted.
+                // accepted, and so is the anchor node (1024) of an anchor it replaces.
                 for (int i = parentNode.Nodes.Count - 1; i >= 0; i--)
                 {
-                    if ((((ElementTreeNode)parentNode.Nodes[i]).x15 & 2048L) > 0)
+                    if ((((ElementTreeNode)parentNode.Nodes[i]).x15 & (2048L | 1024L)) > 0)
                     {
                         parentNode.Nodes[i].Remove();
                     }
@@ -912,8 +914,9 @@ namespace x2 {
             {
                 for (int i = this.currentNode.Nodes.Count - 1; i >= 0; i--)
                 {
-                    // Only the first child whose element equals the anchor is removed.
-                    if (((ElementTreeNode)this.currentNode.Nodes[i]).x4.Equals(anchor))
+                    // Only the first child whose element equals the anchor is removed; parse nodes
+                    // have no element.
+                    if (anchor.Equals(((ElementTreeNode)this.currentNode.Nodes[i]).x4))
                     {
                         this.currentNode.Nodes[i].Remove();
                         break;
@@ -984,6 +987,7 @@ namespace x2 {
 
                 // remove next page node
                 nextPageNode.Remove();
+                nextPageNode = null;
             }
             else
             {
@@ -1068,9 +1072,9 @@ namespace x2 {
                 this.currentNode.x15 &= ~64L;
                 for (int i = this.currentNode.Nodes.Count - 1; i >= 0; i--)
                 {
-                    // Delimiter nodes are found by the "*Parse" label prefix, so nodes loaded as
-                    // "*P Start" / "*P End" by showParse do not match it.
-                    if (this.currentNode.Nodes[i].Text.StartsWith("*Parse"))
+                    // Delimiter nodes are found by their flags (128, 256), so the "*P Start" and
+                    // "*P End" nodes loaded by showParse go as well as the "*Parse" ones.
+                    if (((ElementTreeNode)this.currentNode.Nodes[i]).Is(128L) || ((ElementTreeNode)this.currentNode.Nodes[i]).Is(256L))
                     {
                         this.currentNode.Nodes[i].Remove();
                     }
@@ -1093,6 +1097,7 @@ namespace x2 {
         {
             if (element.x7)
             {
+                node.x3 = true;
                 node.x15 |= 64L;
                 node.SetIcon();
 
@@ -1178,8 +1183,8 @@ namespace x2 {
 
         /// <summary>
         /// Rebuilds the whole tree from the model; does nothing while no model is set. Runs inside
-        /// BeginUpdate/EndUpdate so the control repaints once, and resets pageNode and refreshNode,
-        /// so nodes held from an earlier build are detached afterwards.
+        /// BeginUpdate/EndUpdate so the control repaints once, and resets pageNode, refreshNode and
+        /// nextPageNode, so nodes held from an earlier build are detached afterwards.
         /// </summary>
         public void Repopulate()
         {
@@ -1195,6 +1200,7 @@ namespace x2 {
                 this.refreshNode = this.pageNode;
                 this.pageNode.x5 = this.model;
                 base.Nodes.Add(this.pageNode);
+                nextPageNode = null;
                 // add next page node
                 if (this.model.x6 != null)
                 {
