@@ -464,7 +464,7 @@ public partial class PageXmlSerializer
       resultWriter.WriteStartDocument();
       resultWriter.WriteStartElement(SnapshotTag);
          // save the current eyeon version in the document XML
-         Assembly dllAssembly = Assembly.GetCallingAssembly();
+         Assembly dllAssembly = Assembly.GetExecutingAssembly();
          AssemblyName anmAssemblyName = dllAssembly.GetName();
          System.Version anmAssemblyVersion = anmAssemblyName.Version;
          string version = anmAssemblyVersion.ToString();

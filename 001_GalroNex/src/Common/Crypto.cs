@@ -19,7 +19,8 @@ namespace GalroNex.Common
 		{
 			if(!Password.pswIsSet)
 				return new StreamReader(fileName, Encoding.UTF8);
-			return new StreamReader(Decrypting(new FileStream(fileName, FileMode.Open, FileAccess.Read)), Encoding.UTF8);
+			// The file is read whole first, so it is not held open by a reader that fails to decrypt it.
+			return new StreamReader(Decrypting(new MemoryStream(File.ReadAllBytes(fileName))), Encoding.UTF8);
 		}
 
 		public static StreamWriter GetWriter(string fileName)

@@ -303,13 +303,13 @@ namespace GalroNex.Common
 
 			StreamReader reader = Crypto.GetReader(fileName);
                                                              
-			doc.Load(reader);
-
-			
-
-			// The whole document is in memory after Load, so the reader can be closed before the
-			// nodes are walked.
-			reader.Close();
+			try {
+				doc.Load(reader);
+			} finally {
+				// The whole document is in memory after Load, so the reader can be closed before
+				// the nodes are walked; a file that does not load is closed as well.
+				reader.Close();
+			}
 
 			// Variant elements are found at any depth in document order, and the models come back
 			// in that same order.
@@ -476,9 +476,8 @@ namespace GalroNex.Common
 			writer.WriteStartDocument();
 			writer.WriteStartElement(TAG_SNAPSHOT);
 
-			// This is the version of the assembly that called writeValues, not necessarily this
-			// one.
-			System.Reflection.Assembly asm = System.Reflection.Assembly.GetCallingAssembly();
+			// This is the version of this library, whichever program calls writeValues.
+			System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
 			string version = asm.GetName().Version.ToString();            
 			writer.WriteElementString(TAG_VERSION, version);
 
@@ -589,33 +588,39 @@ namespace GalroNex.Common
 					foreach (string fileName in files) {
 						// Open the Xml File
 						FileStream fs = new FileStream(fileName,FileMode.Open,FileAccess.Read );
-						if (FIRST) {
-							// The first file holds the full definition, read it in
-							FIRST = false;
-							doc1.Load(fs);
-							root = doc1.GetElementsByTagName(TAG_SNAPSHOT)[0];
-						} else {
-							// Otherwise, read it in and collect the values
-							doc2.Load(fs);
-							XmlNodeList pages = doc2.GetElementsByTagName(TAG_PAGE);
-							// Only the first page of each later file is taken, and a file with no
-							// page element adds nothing.
-							if (pages.Count > 0) {
-								// Append the page node
-								XmlNode page = pages[0];
-								// A node from doc2 cannot be appended to doc1, so a new element is
-								// created in doc1 and its contents are copied over as XML text.
-								XmlNode newPage = root.AppendChild(doc1.CreateElement(TAG_PAGE));
-								newPage.InnerXml = page.InnerXml;
+						try {
+							if (FIRST) {
+								// The first file holds the full definition, read it in
+								FIRST = false;
+								doc1.Load(fs);
+								root = doc1.GetElementsByTagName(TAG_SNAPSHOT)[0];
+							} else {
+								// Otherwise, read it in and collect the values
+								doc2.Load(fs);
+								XmlNodeList pages = doc2.GetElementsByTagName(TAG_PAGE);
+								// Only the first page of each later file is taken, and a file with no
+								// page element adds nothing.
+								if (pages.Count > 0) {
+									// Append the page node
+									XmlNode page = pages[0];
+									// A node from doc2 cannot be appended to doc1, so a new element is
+									// created in doc1 and its contents are copied over as XML text.
+									XmlNode newPage = root.AppendChild(doc1.CreateElement(TAG_PAGE));
+									newPage.InnerXml = page.InnerXml;
+								}
 							}
+						} finally {
+							// Close the Xml File Stream, also when it does not load
+							fs.Close();
 						}
-						// Close the Xml File Stream
-						fs.Close();
 					}    
 					// Write out the final output
 					FileStream fs2 = new FileStream(Constants.DataDirectory+"\\"+scriptName+".000.val",FileMode.Create,FileAccess.Write );
-					doc1.Save(fs2);
-					fs2.Close();
+					try {
+						doc1.Save(fs2);
+					} finally {
+						fs2.Close();
+					}
 					// delete the collected files, keeping the combined output
 					string outFile = Path.GetFullPath(Constants.DataDirectory+"\\"+scriptName+".000.val");
 					foreach(string fileName in files) {

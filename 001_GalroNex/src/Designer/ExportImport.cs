@@ -77,6 +77,10 @@ namespace GalroNex.Designer
 						// Keeps only the last path segment, so every file is written directly into
 						// the script folder.
 						fileName = Path.GetFileName(fileName);
+						// The element text is Base64 of UTF-8 bytes, the reverse of the encoding
+						// in ExportEncode. It is decoded before the file is opened, so a bad
+						// entry leaves the script of that name as it was.
+						string text = Encoding.UTF8.GetString(System.Convert.FromBase64String(xml.InnerText));
 						// Names ending in "map" go through the Crypto writer, matching the Crypto
 						// reader used on export. The bundle itself holds the decoded text.
 						if(fileName.EndsWith("map"))
@@ -87,9 +91,7 @@ namespace GalroNex.Designer
 						{							
 							sw = new StreamWriter(Constants.SCRIPT_FOLDER+"\\"+fileName);
 						}
-						// The element text is Base64 of UTF-8 bytes, the reverse of the encoding
-						// in ExportEncode.
-						sw.Write(Encoding.UTF8.GetString(System.Convert.FromBase64String(xml.InnerText)));
+						sw.Write(text);
 						sw.Close();
 					}
 				}
@@ -116,24 +118,34 @@ namespace GalroNex.Designer
 				xmlWriter.WriteStartElement("Scripts");
 				StreamReader sr;
 				string item;
-				foreach(string file in files)
+				try
 				{
-					if(file.EndsWith("map"))
+					foreach(string file in files)
 					{
-						sr = Crypto.GetReader(file);
+						if(file.EndsWith("map"))
+						{
+							sr = Crypto.GetReader(file);
+						}
+						else
+						{
+							sr= new StreamReader(file);						
+						}
+						item = sr.ReadToEnd();
+						sr.Close();
+						xmlWriter.WriteStartElement("Script");
+						xmlWriter.WriteAttributeString("Name", Path.GetFileName(file));
+						// Base64 keeps any characters in the script text from affecting the XML
+						// markup.
+						xmlWriter.WriteCData(System.Convert.ToBase64String(Encoding.UTF8.GetBytes(item)));
+						xmlWriter.WriteEndElement();
 					}
-					else
-					{
-						sr= new StreamReader(file);						
-					}
-					item = sr.ReadToEnd();
-					sr.Close();
-					xmlWriter.WriteStartElement("Script");
-					xmlWriter.WriteAttributeString("Name", Path.GetFileName(file));
-					// Base64 keeps any characters in the script text from affecting the XML
-					// markup.
-					xmlWriter.WriteCData(System.Convert.ToBase64String(Encoding.UTF8.GetBytes(item)));
-					xmlWriter.WriteEndElement();
+				}
+				catch(Exception)
+				{
+					// A script that cannot be read leaves no part-written bundle behind.
+					xmlWriter.Close();
+					File.Delete(fileName);
+					throw;
 				}
 				xmlWriter.WriteEndElement();
 				xmlWriter.WriteEndDocument();
