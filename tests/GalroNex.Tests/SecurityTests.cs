@@ -65,6 +65,8 @@ namespace GalroNex.Tests
 		public void SetPasswordEncryptsScriptsAndTheNextLoginNeedsIt()
 		{
 			string[] plain = { Plain(news), Plain(shop) };
+			using (AssignPsw dialog = new AssignPsw())
+				Assert.All(new[] { "textBoxPsw", "textBoxPsw2" }, box => Assert.Equal('*', ((TextBox)dialog.Controls[box]).PasswordChar));
 
 			Assign("s3cret");
 

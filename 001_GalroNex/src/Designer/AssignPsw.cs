@@ -85,6 +85,7 @@ namespace GalroNex.Designer
 			this.textBoxPsw.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			this.textBoxPsw.Location = new System.Drawing.Point(168, 80);
 			this.textBoxPsw.Name = "textBoxPsw";
+			this.textBoxPsw.PasswordChar = '*';
 			this.textBoxPsw.Size = new System.Drawing.Size(144, 20);
 			this.textBoxPsw.TabIndex = 0;
 			this.textBoxPsw.Text = "";
@@ -95,6 +96,7 @@ namespace GalroNex.Designer
 			this.textBoxPsw2.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			this.textBoxPsw2.Location = new System.Drawing.Point(168, 120);
 			this.textBoxPsw2.Name = "textBoxPsw2";
+			this.textBoxPsw2.PasswordChar = '*';
 			this.textBoxPsw2.Size = new System.Drawing.Size(144, 20);
 			this.textBoxPsw2.TabIndex = 1;
 			this.textBoxPsw2.Text = "";

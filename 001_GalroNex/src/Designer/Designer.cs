@@ -277,6 +277,8 @@ namespace GalroNex.Designer
 			catch (Exception ex)
 			{
 				Exception qq = ex.InnerException;
+				// The failure is shown before the program ends.
+				MessageBox.Show(ex.Message, "GalroNex Designer", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
 

@@ -19,12 +19,13 @@ namespace GalroNex.Designer
 
 		/// <summary>
 		/// With inside set, the warning speaks of removing protection, and Reset calls FlipAllFiles
-		/// instead of RemoveAllFiles.
+		/// instead of RemoveAllFiles; without it the warning that all scripts are deleted stays.
 		/// </summary>
 		public RemovePsw(bool inside):this()
 		{
 			isLock=inside;
-			label1.Text = "Resetting your password will remove password protection. Do you want to proceed?";
+			if(inside)
+				label1.Text = "Resetting your password will remove password protection. Do you want to proceed?";
 		}
 
 		#region Constructor / Destructor
