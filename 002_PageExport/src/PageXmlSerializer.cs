@@ -4,7 +4,7 @@ using System.Xml;
 using System.Collections;
 using System.Reflection;
 
-using cb;
+using GalroNex.Common;
 
 namespace PageExport
 {
@@ -71,7 +71,7 @@ public partial class PageXmlSerializer
          {
             writer.WriteAttributeString(PageXmlSerializer.TypeAttr,PageXmlSerializer.TextType);
             writer.WriteStartElement(PageXmlSerializer.TextTag);
-               writer.WriteCData(((PageTextElement)anchorElement).x0);
+               writer.WriteCData(((PageTextElement)anchorElement).text);
             writer.WriteEndElement();
          }
          else
@@ -80,7 +80,7 @@ public partial class PageXmlSerializer
             {
                writer.WriteAttributeString(PageXmlSerializer.TypeAttr,PageXmlSerializer.ImageType);
                writer.WriteStartElement(PageXmlSerializer.ImageSrcTag);
-                  writer.WriteCData(((PageImageElement)anchorElement).x0);
+                  writer.WriteCData(((PageImageElement)anchorElement).imageSrc);
                writer.WriteEndElement();
             }
          }
@@ -96,18 +96,18 @@ public partial class PageXmlSerializer
    /// </summary>
    static void writeSteps(XmlTextWriter writer,PageElement element)
    {
-      StepCollection recordedPath=element.x17;
-      for (int i=0; i<recordedPath.Count; i++)
+      StepCollection steps=element.steps;
+      for (int i=0; i<steps.Count; i++)
       {
-         PageStep leg=recordedPath[i];
+         PageStep step=steps[i];
          writer.WriteStartElement(PageXmlSerializer.StepTag);
-            if (leg.x2.Length!=0)
+            if (step.tag.Length!=0)
             {
-               writer.WriteElementString(PageXmlSerializer.TagNameTag,leg.x2);
+               writer.WriteElementString(PageXmlSerializer.TagNameTag,step.tag);
             }
             // The sequence number is read back with XmlConvert.ToInt16. A value outside the Int16
             // range or a non-numeric value makes the read throw.
-            writer.WriteElementString(PageXmlSerializer.SeqNoTag,XmlConvert.ToString(leg.x1));
+            writer.WriteElementString(PageXmlSerializer.SeqNoTag,XmlConvert.ToString(step.oneUpSeqno));
          writer.WriteEndElement();
       }
    }
@@ -117,14 +117,14 @@ public partial class PageXmlSerializer
       writer.WriteStartElement(PageXmlSerializer.ParseTag);
          // Slot 0 holds the start delimiter and slot 1 the end delimiter. An empty slot writes
          // nothing, but the parse element is still written.
-         if (parseElement.fj[0]!=null)
+         if (parseElement.parseDelimiters[0]!=null)
          {
-            PageElement parse1=parseElement.fj[0];
+            PageElement parse1=parseElement.parseDelimiters[0];
             writeParseDelimiter(writer,PageXmlSerializer.StartTag,parse1);
          }
-         if (parseElement.fj[1]!=null)
+         if (parseElement.parseDelimiters[1]!=null)
          {
-            PageElement parse2=parseElement.fj[1];
+            PageElement parse2=parseElement.parseDelimiters[1];
             writeParseDelimiter(writer,PageXmlSerializer.EndTag,parse2);
          }
       writer.WriteEndElement();
@@ -133,14 +133,14 @@ public partial class PageXmlSerializer
    static protected void writeParseDelimiter(XmlTextWriter writer,string tag,PageElement delim)
    {
       writer.WriteStartElement(tag);
-         writer.WriteAttributeString(PageXmlSerializer.NameAttr,delim.x4);
+         writer.WriteAttributeString(PageXmlSerializer.NameAttr,delim.name);
          // A text delimiter stores its text. Any other delimiter is identified only by its step
          // path.
          if (delim.GetType().Name =="PageTextElement")
          {
             writer.WriteAttributeString(PageXmlSerializer.TypeAttr,PageXmlSerializer.TextType);
             writer.WriteStartElement(PageXmlSerializer.TextTag);
-               writer.WriteCData(((PageTextElement)delim).x0);
+               writer.WriteCData(((PageTextElement)delim).text);
             writer.WriteEndElement();
          }
          else
@@ -182,7 +182,7 @@ public partial class PageXmlSerializer
             }
          }
       }
-      XmlNodeList pathNodes=elementNode.SelectNodes(PageXmlSerializer.StepTag);
+      XmlNodeList stepNodes=elementNode.SelectNodes(PageXmlSerializer.StepTag);
       if (isTextType)
       {
          XmlNode textNode=elementNode.SelectSingleNode(PageXmlSerializer.TextTag);
@@ -215,11 +215,11 @@ public partial class PageXmlSerializer
       }
 
       // Steps are added in document order, which keeps the order they were written in.
-      foreach (XmlNode legNode in pathNodes)
+      foreach (XmlNode stepNode in stepNodes)
       {
-         XmlNode tagNode=legNode.SelectSingleNode(PageXmlSerializer.TagNameTag);
-         PageStep leg=new PageStep(((tagNode==null)?"":tagNode.InnerXml),XmlConvert.ToInt16(legNode.SelectSingleNode(PageXmlSerializer.SeqNoTag).InnerXml));
-         element.x17.Add(leg);
+         XmlNode tagNode=stepNode.SelectSingleNode(PageXmlSerializer.TagNameTag);
+         PageStep step=new PageStep(((tagNode==null)?"":tagNode.InnerXml),XmlConvert.ToInt16(stepNode.SelectSingleNode(PageXmlSerializer.SeqNoTag).InnerXml));
+         element.steps.Add(step);
       }
 
       // Only non-text, non-image elements carry parse delimiters and an anchor, so these are not
@@ -235,7 +235,7 @@ public partial class PageXmlSerializer
       XmlAttribute nameAttr=(XmlAttribute)elementNode.Attributes.GetNamedItem(PageXmlSerializer.NameAttr);
       if ((nameAttr!=null)&&(element!=null))
       {
-         element.x4=nameAttr.Value;
+         element.name=nameAttr.Value;
       }
 
       return element;
@@ -247,7 +247,7 @@ public partial class PageXmlSerializer
       if (parseNode!=null)
       {
          // A parse element marks the element as parsed even when it holds neither delimiter.
-         element.x7=true;
+         element.isParse=true;
          // start delimiter
          XmlNode parse1Node=parseNode.SelectSingleNode(PageXmlSerializer.StartTag);
          if (parse1Node!=null)
@@ -255,16 +255,16 @@ public partial class PageXmlSerializer
             PageElement delim1=readElement(parse1Node);
             // Flags the element as a start delimiter, as opposed to an end delimiter, since both
             // are read by the same readElement.
-            delim1.x8=true;
-            element.fj[0]=delim1;
+            delim1.isParseStart=true;
+            element.parseDelimiters[0]=delim1;
          }
          // end delimiter
          XmlNode parse2Node=parseNode.SelectSingleNode(PageXmlSerializer.EndTag);
          if (parse2Node!=null)
          {
             PageElement delim2=readElement(parse2Node);
-            delim2.x9=true;
-            element.fj[1]=delim2;
+            delim2.isParseEnd=true;
+            element.parseDelimiters[1]=delim2;
          }
       }
    }
@@ -276,8 +276,8 @@ public partial class PageXmlSerializer
       {
          PageElement anchordElement=readElement(anchorNode);
          // Anchors are written without a name attribute, so the fixed name is set here.
-         anchordElement.x4="*Anchor";
-         element.x16=anchordElement;
+         anchordElement.name="*Anchor";
+         element.anchorElement=anchordElement;
       }
    }
 
@@ -299,52 +299,52 @@ public partial class PageXmlSerializer
                writer.WriteStartElement(LegTag);
                // A leg with a URL is a request leg, and readPrePath uses the URL child to tell
                // request legs from form legs.
-               if (l.x0!=null) 
+               if (l.url!=null) 
                {
                   writer.WriteStartElement(LegUrlTag);
-                     writer.WriteCData(l.x0);
+                     writer.WriteCData(l.url);
                   writer.WriteEndElement();
                }                  
-               if (l.x1!=null)       
+               if (l.headers!=null)       
                {
                   writer.WriteStartElement(LegHeadersTag);
-                     writer.WriteCData(l.x1);
+                     writer.WriteCData(l.headers);
                   writer.WriteEndElement();
                }
-               if (l.x2!=null)
+               if (l.postData!=null)
                {
                   writer.WriteStartElement(LegPostDataTag);
                      // Post data is a byte array, so it is stored as Base64 text inside CDATA.
-                     writer.WriteCData(Convert.ToBase64String(l.x2));
+                     writer.WriteCData(Convert.ToBase64String(l.postData));
                   writer.WriteEndElement();
                }
-               if (l.x3!=null)
+               if (l.inptNames!=null)
                {
                   // Input names and values are paired by index, so the value list is read at the
                   // same position as each name.
                   int i = 0;
-                  foreach (string entry in l.x3)
+                  foreach (string entry in l.inptNames)
                   {
                      writer.WriteStartElement(LegInputTag);
                         writer.WriteAttributeString(PageXmlSerializer.NameAttr,entry);
                            // Null or empty values get no val attribute. readPrePath skips inputs
                            // that have no val attribute, so these inputs are not restored.
-                           if ((l.x4[i]!=null)&&(l.x4[i].Length>0))
+                           if ((l.inptValues[i]!=null)&&(l.inptValues[i].Length>0))
                            {
-                              writer.WriteAttributeString(PageXmlSerializer.ValAttr,l.x4[i]);
+                              writer.WriteAttributeString(PageXmlSerializer.ValAttr,l.inptValues[i]);
                            }
                         writer.WriteEndElement();
                         i++;
                   }
                }
-               if (l.x5!=null)
+               if (l.submitName!=null)
                {
-                  writer.WriteElementString(LegSubmitNameTag,l.x5);
+                  writer.WriteElementString(LegSubmitNameTag,l.submitName);
                }
-               if (l.x6!=null)       
+               if (l.submitHtml!=null)       
                {
                   writer.WriteStartElement(LegSubmitHtmlTag);
-                     writer.WriteCData(l.x6);
+                     writer.WriteCData(l.submitHtml);
                   writer.WriteEndElement();
                }
                writer.WriteEndElement();
@@ -440,9 +440,9 @@ public partial class PageXmlSerializer
       bool writeResult=true;
 
       bool written=false; // flag indicates if anything was written to the XML output
-      foreach (PageElement element in multiple.x14)
+      foreach (PageElement element in multiple.multipleElements)
       {
-         writer.WriteElementString(ValueTag,element.x1);
+         writer.WriteElementString(ValueTag,element.text);
          written=true;
       }
 
@@ -478,41 +478,41 @@ public partial class PageXmlSerializer
          {
             // write URL
             resultWriter.WriteStartElement(UrlTag);
-               resultWriter.WriteCData(model.x1);
+               resultWriter.WriteCData(model.url);
             resultWriter.WriteEndElement();
 
             // write Page
-            resultWriter.WriteStartElement("page");
-            resultWriter.WriteElementString(PageNoTag,Convert.ToString(model.cd));
+            resultWriter.WriteStartElement(PageTag);
+            resultWriter.WriteElementString(PageNoTag,Convert.ToString(model.pageNo));
 
             resultWriter.WriteStartElement(UrlTag);
-               resultWriter.WriteCData(model.x2);
+               resultWriter.WriteCData(model.queryUrl);
             resultWriter.WriteEndElement();
 
             resultWriter.WriteStartElement(ElementsTag);
 
-               // x6 marks a group and x5 a multiple field. Elements with neither flag write one
-               // value. Group is checked first, so an element with both flags is written as a
-               // group.
-               foreach (PageElement element in model.x6)
+               // isGroup marks a group and isMultiple a multiple field. Elements with neither flag
+               // write one value. Group is checked first, so an element with both flags is written
+               // as a group.
+               foreach (PageElement element in model.elements)
                {
-                  if ((!element.x6)&&(!element.x5))
+                  if ((!element.isGroup)&&(!element.isMultiple))
                   {  // write text or image element
                      resultWriter.WriteStartElement(ElementTag);
-                        resultWriter.WriteAttributeString(NameAttr,element.x4);
-                        resultWriter.WriteElementString(ValueTag,element.x1);
+                        resultWriter.WriteAttributeString(NameAttr,element.name);
+                        resultWriter.WriteElementString(ValueTag,element.text);
                      resultWriter.WriteEndElement();
                   }
                   else
                   {
-                     if (element.x6)
+                     if (element.isGroup)
                      {  // write group element
                         writeGroupValues(resultWriter,element);
                      }
                      else
                      {  // write multiple element i.e FIELD type
                         resultWriter.WriteStartElement(ElementTag);
-                           resultWriter.WriteAttributeString(NameAttr,element.x4);
+                           resultWriter.WriteAttributeString(NameAttr,element.name);
                            writeMultipleValues(resultWriter,element);
                            resultWriter.WriteEndElement();
                      }

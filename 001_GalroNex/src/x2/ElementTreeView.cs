@@ -1,4 +1,4 @@
-namespace x2 {
+namespace GalroNex.Designer {
     using System;
     using System.Collections;
     using System.Drawing;
@@ -6,14 +6,15 @@ namespace x2 {
     using System.Resources;
     using System.Windows.Forms;
     using AxSHDocVw;
+    using GalroNex.Common;
     using mshtml;
 
     public partial class ElementTreeView : TreeView
     {
         private AxWebBrowser browser;
         private IHTMLDocument2 document;
-        private global::x1.x10 model;
-        public AxWebBrowser x0
+        private PageModel model;
+        public AxWebBrowser webBrowser1
         {
             set
             {
@@ -21,7 +22,7 @@ namespace x2 {
             }
         }
 
-        public global::x1.x10 x1
+        public PageModel pageModel
         {
             set
             {
@@ -29,7 +30,7 @@ namespace x2 {
             }
         }
 
-        public bool ch = false;
+        public bool scriptChanged = false;
         private bool navigated = false;
         private ElementTreeNode currentNode = null;
         private ElementTreeNode refreshNode = null;
@@ -58,7 +59,7 @@ namespace x2 {
         public void NewScript()
         {
             base.Nodes.Clear();
-            ch = false;
+            scriptChanged = false;
             navigated = false;
         }
 
@@ -70,7 +71,7 @@ namespace x2 {
         {
             object o = this.browser.Document;
             this.document = (IHTMLDocument2)o;
-            this.model.x4 = this.document;
+            this.model.doc = this.document;
             if (documentWithModel)
             {
                 this.model.Realize();
@@ -86,7 +87,7 @@ namespace x2 {
             {
                 // Creates the next page node on first use only, so repeated calls reuse one node
                 // instead of adding duplicates under the page node.
-                nextPageNode = new ElementTreeNode("Next Page", this.model.x6, 4096);
+                nextPageNode = new ElementTreeNode("Next Page", this.model.navigationElement, 4096);
                 this.pageNode.Nodes.Add(nextPageNode);
             }
 
@@ -101,19 +102,19 @@ namespace x2 {
             // check if selection is empty
             if (this.document.selection.type != "None")
             {
-                ch = true;
-                global::x1.x9 element = new global::x1.x9(this.document.selection);
-                if (element.x0 != null)
+                scriptChanged = true;
+                PageElement element = new PageElement(this.document.selection);
+                if (element.element != null)
                 {
                     // Images are refused as groups; only non-image selections become group nodes.
-                    if (element.x0.tagName != "IMG")
+                    if (element.element.tagName != "IMG")
                     {
-                        element.x6 = true;
+                        element.isGroup = true;
                         // Names are capped at 25 characters, e.g. a 40-character selection text
                         // keeps its first 25.
-                        element.x4 = element.x4.Substring(0, Math.Min(element.x4.Length, 25));
+                        element.name = element.name.Substring(0, Math.Min(element.name.Length, 25));
                         this.model.addElement(element);
-                        ElementTreeNode node = new ElementTreeNode(element.x4, element, 4);
+                        ElementTreeNode node = new ElementTreeNode(element.name, element, 4);
                         this.pageNode.Nodes.Add(node);
                         this.pageNode.Expand();
                     }
@@ -142,18 +143,18 @@ namespace x2 {
         {
             // The changed flag is set before validation, so a rejected attempt still marks the
             // script changed.
-            ch = true;
-            global::x1.x9 element;
+            scriptChanged = true;
+            PageElement element;
             if (this.document.selection.type != "None")
             {
-                element = global::x1.x9.Create(this.document.selection);
+                element = PageElement.Create(this.document.selection);
             }
             else if (currentElement != null)
             {
                 // Create or Select throwing here is treated as the element having no text.
                 try
                 {
-                    element = global::x1.x9.Create(currentElement);
+                    element = PageElement.Create(currentElement);
                     element.Select();
                 }
                 catch (Exception)
@@ -174,32 +175,32 @@ namespace x2 {
                 return;
             }
 
-            if (element.x0 != null && element.x0.tagName == "IMG")
+            if (element.element != null && element.element.tagName == "IMG")
             {
                 MessageBox.Show("Cannot add an image as a field.", "Add Field", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
 
             // The null check on element repeats the earlier one; what is new here is the check on
-            // x0.
-            if (element == null || element.x0 == null)
+            // its element.
+            if (element == null || element.element == null)
             {
                 MessageBox.Show("Field cannot be calculated, please try to select and add again.", "Add Field", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
 
-            element.x6 = false;
-            if (element.x4 != null && element.x4.Length > 0)
+            element.isGroup = false;
+            if (element.name != null && element.name.Length > 0)
             {
-                element.x4 = element.x4.Substring(0, Math.Min(element.x4.Length, 25));
+                element.name = element.name.Substring(0, Math.Min(element.name.Length, 25));
             }
             else
             {
                 // An empty or null name is replaced, so a tree node never gets a blank label.
-                element.x4 = "Empty field";
+                element.name = "Empty field";
             }
 
-            ElementTreeNode node = new ElementTreeNode(element.x4, element, 2);
+            ElementTreeNode node = new ElementTreeNode(element.name, element, 2);
 
             // find parent collection node
             IEnumerator e = this.pageNode.Nodes.GetEnumerator();
@@ -209,21 +210,21 @@ namespace x2 {
             while (e.MoveNext())
             {
                 ElementTreeNode parent = (ElementTreeNode)e.Current;
-                if (parent.x4 != null && parent.x2 == true && parent.x4.IsElementInside(node.x4))
+                if (parent.pageElement != null && parent.isGroup == true && parent.pageElement.IsElementInside(node.pageElement))
                 {
                     cnode = parent;
                 }
             }
 
             // A page-level field goes into the model's list; a field inside a group goes into that
-            // group's x11 list instead of the model.
+            // group's groupElements list instead of the model.
             if (cnode.Equals(this.pageNode))
             {
                 this.model.addElement(element);
             }
             else
             {
-                ((ElementTreeNode)cnode).x4.x11.Add(element);
+                ((ElementTreeNode)cnode).pageElement.groupElements.Add(element);
             }
 
             cnode.Nodes.Add(node);
@@ -236,18 +237,18 @@ namespace x2 {
         /// </summary>
         internal void SelectElement(IHTMLElement currentElement)
         {
-            global::x1.x9 he = null, ce = null, re = null;
+            PageElement he = null, ce = null, re = null;
             try
             {
                 // check if selection is empty
                 if (this.document.selection.type != "None")
                 {
-                    he = global::x1.x9.Create(this.document.selection);
+                    he = PageElement.Create(this.document.selection);
                 }
 
                 if (currentElement != null)
                 {
-                    ce = global::x1.x9.Create(currentElement);
+                    ce = PageElement.Create(currentElement);
                 }
 
                 // prefer the selection when one of them is inside the other
@@ -300,9 +301,9 @@ namespace x2 {
                 // opens; nodes without an element clear the selection.
                 if (e.Button.Equals(MouseButtons.Right))
                 {
-                    if (this.currentNode.x4 != null)
+                    if (this.currentNode.pageElement != null)
                     {
-                        this.currentNode.x4.Select();
+                        this.currentNode.pageElement.Select();
                     }
                     else
                     {
@@ -426,9 +427,9 @@ namespace x2 {
                     {
                         // first instance of multiple element
                         MenuItem mnuMultiple = new MenuItem("Multiple", new System.EventHandler(this.menuMultiple));
-                        mnuMultiple.Checked = this.currentNode.x4.x5;
+                        mnuMultiple.Checked = this.currentNode.pageElement.isMultiple;
                         contextMenu.MenuItems.Add(mnuMultiple);
-                        if (this.currentNode.x4.x14.Count == 0)
+                        if (this.currentNode.pageElement.multipleElements.Count == 0)
                         {
                             contextMenu.MenuItems.Add("Show All Multiple", new System.EventHandler(this.menuShowAllMultiple));
                         }
@@ -440,7 +441,7 @@ namespace x2 {
                     else if (!((ElementTreeNode)this.currentNode.Parent).Is(4))
                     {
                         MenuItem mnuMultiple = new MenuItem("Multiple", new System.EventHandler(this.menuMultiple));
-                        mnuMultiple.Checked = this.currentNode.x4.x5;
+                        mnuMultiple.Checked = this.currentNode.pageElement.isMultiple;
                         contextMenu.MenuItems.Add(mnuMultiple);
                     }
 
@@ -453,7 +454,7 @@ namespace x2 {
                     }
 
                     // add link assumes that element is not multiple
-                    if (this.currentNode.x4.x2 && this.currentNode.Is(2))
+                    if (this.currentNode.pageElement.hasLink && this.currentNode.Is(2))
                     {
                         MenuItem mnuLink = new System.Windows.Forms.MenuItem("Get Link", new System.EventHandler(this.menuLink));
                         mnuLink.Checked = this.currentNode.Is(65536);
@@ -467,7 +468,7 @@ namespace x2 {
                         {
                             contextMenu.MenuItems.Add("Remove Anchor", new System.EventHandler(this.menuRemoveAnchor));
                         }
-                        else if (this.currentNode.x4.x0 != null)
+                        else if (this.currentNode.pageElement.element != null)
                         {
                             contextMenu.MenuItems.Add("Set Anchor", new System.EventHandler(this.menuSetAnchor));
                         }
@@ -484,7 +485,7 @@ namespace x2 {
                         // remove anchor
                         contextMenu.MenuItems.Add("Remove Anchor", new System.EventHandler(this.menuRemoveAnchor));
                     }
-                    else if (this.currentNode.x4 != null)
+                    else if (this.currentNode.pageElement != null)
                     {
                         // set anchor, when there is no anchor set
                         contextMenu.MenuItems.Add("Set Anchor", new System.EventHandler(this.menuSetAnchor));
@@ -512,32 +513,32 @@ namespace x2 {
         /// </summary>
         protected void menuSet(System.Object sender, System.EventArgs args)
         {
-            ch = true;
+            scriptChanged = true;
             if (this.currentNode.Nodes.Count == 0 || MessageBox.Show("All children nodes will be deleted!", "Set", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.OK)
             {
                 // create new element
-                global::x1.x9 oldE = this.currentNode.x4;
+                PageElement oldE = this.currentNode.pageElement;
                 // The result of Create is overwritten on the next line, so only the constructor
                 // result is used.
-                global::x1.x9 newE = global::x1.x9.Create(this.document.selection);
-                newE = new global::x1.x9(this.document.selection);
-                this.currentNode.x4 = newE;
+                PageElement newE = PageElement.Create(this.document.selection);
+                newE = new PageElement(this.document.selection);
+                this.currentNode.pageElement = newE;
                 // all node's name should remain the same, copy from old
-                newE.x4 = oldE.x4;
-                newE.x6 = oldE.x6;
+                newE.name = oldE.name;
+                newE.isGroup = oldE.isGroup;
 
                 // clear children
                 this.currentNode.Nodes.Clear();
 
-                if (oldE.x6)
+                if (oldE.isGroup)
                 {
                     // A group keeps flag 4 after the swap; a field does not get it added.
-                    this.currentNode.x15 |= 4L;
+                    this.currentNode.xtype |= 4L;
                 }
-                this.currentNode.x15 &= ~8L;
-                this.currentNode.x15 &= ~64L;
-                this.currentNode.x15 &= ~512L;
-                this.currentNode.x15 &= ~65536L;
+                this.currentNode.xtype &= ~8L;
+                this.currentNode.xtype &= ~64L;
+                this.currentNode.xtype &= ~512L;
+                this.currentNode.xtype &= ~65536L;
                 this.currentNode.SetIcon();
 
                 // The model is updated only after the node is rebuilt, so both refer to newE.
@@ -552,8 +553,8 @@ namespace x2 {
         {
             navigated = false;
             // display starting url
-            this.model.x2 = this.model.x1;
-            ((x1)this.browser.FindForm()).NavigateWithModel(this.model.x1);
+            this.model.queryUrl = this.model.url;
+            ((Designer)this.browser.FindForm()).NavigateWithModel(this.model.url);
         }
 
         /// <summary>
@@ -568,38 +569,38 @@ namespace x2 {
 
             // Inputs and onclick elements are clicked in place; the model keeps the first-page URL
             // because no new URL is known.
-            if (this.currentNode.x4.x0.tagName == "INPUT" || this.currentNode.x4.x0.outerHTML.ToUpper().IndexOf("ONCLICK") != -1)
+            if (this.currentNode.pageElement.element.tagName == "INPUT" || this.currentNode.pageElement.element.outerHTML.ToUpper().IndexOf("ONCLICK") != -1)
             {
                 // set url to first page so, cannot back to search results page
-                this.model.x2 = this.model.x1;
+                this.model.queryUrl = this.model.url;
                 // indicates that user want to navigate within same page
-                ((x1)this.browser.FindForm()).x5 = true;
-                ((x1)this.browser.FindForm()).NavigateWithModel(null);
-                // The click runs after NavigateWithModel(null) and after the x5 flag is set on the
-                // form, which reads the click as navigation within the same page.
-                this.currentNode.x4.x0.click();
+                ((Designer)this.browser.FindForm()).preparingNavigation = true;
+                ((Designer)this.browser.FindForm()).NavigateWithModel(null);
+                // The click runs after NavigateWithModel(null) and after preparingNavigation is set
+                // on the form, which reads the click as navigation within the same page.
+                this.currentNode.pageElement.element.click();
             }
-            else if (this.currentNode.x4.x0.tagName == "A")
+            else if (this.currentNode.pageElement.element.tagName == "A")
             {
                 // remember url clicking on this element would produce
-                this.model.x2 = ((IHTMLAnchorElement)this.currentNode.x4.x0).href;
-                ((x1)this.browser.FindForm()).NavigateWithModel(this.model.x2);
+                this.model.queryUrl = ((IHTMLAnchorElement)this.currentNode.pageElement.element).href;
+                ((Designer)this.browser.FindForm()).NavigateWithModel(this.model.queryUrl);
             }
         }
 
         /// <summary>
         /// Makes this candidate the next link filter, then rebuilds the candidate list from the
-        /// model's filtered x7.
+        /// model's filtered nextpageElementsArray.
         /// </summary>
         protected void menuSelectNavigationLink(System.Object sender, System.EventArgs args)
         {
-            this.model.SetNextElementFilter(this.currentNode.x4);
+            this.model.SetNextElementFilter(this.currentNode.pageElement);
 
             // remove link element candidate flag
-            this.currentNode.x15 &= ~131072L;
+            this.currentNode.xtype &= ~131072L;
 
             // mark as navigation link
-            this.currentNode.x15 |= 8192L;
+            this.currentNode.xtype |= 8192L;
 
             // remove all navigation link candidates
             int i;
@@ -611,9 +612,9 @@ namespace x2 {
 
             // add navigation candidate text
             string v;
-            foreach (global::x1.x9 ntv in this.model.x7)
+            foreach (PageElement ntv in this.model.nextpageElementsArray)
             {
-                v = ntv.x10 == null ? "" : ntv.x10.text;
+                v = ntv.range == null ? "" : ntv.range.text;
                 if (v == null || v == "")
                 {
                     v = "Image";
@@ -636,13 +637,13 @@ namespace x2 {
         /// </summary>
         protected void menuSetNavigation(System.Object sender, System.EventArgs args)
         {
-            ch = true;
-            global::x1.x9 newNavE = new global::x1.x9(this.document.selection);
-            this.model.x8 = null; // remove next link
+            scriptChanged = true;
+            PageElement newNavE = new PageElement(this.document.selection);
+            this.model.nextElementFilter = null; // remove next link
 
             this.model.SetNavigation(newNavE);
             bool needNavInfo = this.model.NeedNavigationInfo();
-            if (this.model.x7.Count > 0)
+            if (this.model.nextpageElementsArray.Count > 0)
             {
                 if (nextPageNode == null)
                 {
@@ -655,16 +656,16 @@ namespace x2 {
                 else
                 {
                     nextPageNode.Nodes.Clear();
-                    nextPageNode.x4 = newNavE;
-                    nextPageNode.x15 &= ~512L;
+                    nextPageNode.pageElement = newNavE;
+                    nextPageNode.xtype &= ~512L;
                 }
 
                 // add navigation candidate text
                 string v;
                 ElementTreeNode node;
-                foreach (global::x1.x9 ntv in this.model.x7)
+                foreach (PageElement ntv in this.model.nextpageElementsArray)
                 {
-                    v = ntv.x10 == null ? "" : ntv.x10.text;
+                    v = ntv.range == null ? "" : ntv.range.text;
                     if (v == null || v == "")
                     {
                         v = "Image";
@@ -687,9 +688,9 @@ namespace x2 {
                 {
                     // remove current links, and add all links
                     nextPageNode.Nodes.Clear();
-                    foreach (global::x1.x9 ntv in this.model.x7)
+                    foreach (PageElement ntv in this.model.nextpageElementsArray)
                     {
-                        v = ntv.x10 == null ? "" : ntv.x10.text;
+                        v = ntv.range == null ? "" : ntv.range.text;
                         if (v == null || v == "")
                         {
                             v = "Image";
@@ -704,7 +705,7 @@ namespace x2 {
                     }
                 }
             }
-            else if (this.model.x6 == null || this.model.x6.x0 == null)
+            else if (this.model.navigationElement == null || this.model.navigationElement.element == null)
             {
                 MessageBox.Show("Your selection does not appear to have any elements that navigate to the next page. Plese try different selection.", "Set Navigation", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
@@ -712,17 +713,17 @@ namespace x2 {
 
         protected void menuSetMultiple(System.Object sender, System.EventArgs args)
         {
-            ch = true;
+            scriptChanged = true;
             // update current element if it is different from the previous one
-            global::x1.x9 ne = new global::x1.x9(this.document.selection);
-            global::x1.x9 ne0 = ((ElementTreeNode)this.currentNode.Parent).x4;
+            PageElement ne = new PageElement(this.document.selection);
+            PageElement ne0 = ((ElementTreeNode)this.currentNode.Parent).pageElement;
             // The second instance must be a different DOM element from the first (compared by
             // reference), or nothing changes.
-            if (ne.x0 != ne0.x0)
+            if (ne.element != ne0.element)
             {
-                this.currentNode.x4 = ne;
-                ne.x4 = this.currentNode.Text;
-                ne0.x13 = ne;
+                this.currentNode.pageElement = ne;
+                ne.name = this.currentNode.Text;
+                ne0.prototype = ne;
             }
             else
             {
@@ -732,46 +733,46 @@ namespace x2 {
 
         protected void menuSetFieldStart(System.Object sender, System.EventArgs args)
         {
-            ch = true;
+            scriptChanged = true;
             // update current element
-            global::x1.x9 element = new global::x1.x9(this.document.selection);
-            element.x8 = true;
-            element.x4 = this.currentNode.Text;
-            this.currentNode.x4 = element;
+            PageElement element = new PageElement(this.document.selection);
+            element.isParseStart = true;
+            element.name = this.currentNode.Text;
+            this.currentNode.pageElement = element;
             // update parseStart in parent node
-            ((ElementTreeNode)this.currentNode.Parent).x4.x12[0] = element;
+            ((ElementTreeNode)this.currentNode.Parent).pageElement.parseDelimiters[0] = element;
         }
 
         protected void menuSetFieldEnd(System.Object sender, System.EventArgs args)
         {
-            ch = true;
+            scriptChanged = true;
             // update current element
-            global::x1.x9 element = new global::x1.x9(this.document.selection);
-            element.cr = true;
-            element.x4 = this.currentNode.Text;
-            this.currentNode.x4 = element;
+            PageElement element = new PageElement(this.document.selection);
+            element.isParseEnd = true;
+            element.name = this.currentNode.Text;
+            this.currentNode.pageElement = element;
             // update parseEnd in parent node
-            ((ElementTreeNode)this.currentNode.Parent).x4.x12[1] = element;
+            ((ElementTreeNode)this.currentNode.Parent).pageElement.parseDelimiters[1] = element;
         }
 
         protected void menuSetTextStart(System.Object sender, System.EventArgs args)
         {
-            ch = true;
+            scriptChanged = true;
             // update current element
-            global::x1.x9 element = new global::x1.PageTextElement(this.document.selection);
-            element.x8 = true;
-            element.x4 = this.currentNode.Text;
-            this.currentNode.x4 = element;
+            PageElement element = new PageTextElement(this.document.selection);
+            element.isParseStart = true;
+            element.name = this.currentNode.Text;
+            this.currentNode.pageElement = element;
             // update parseStart in parent node
-            ((ElementTreeNode)this.currentNode.Parent).x4.x12[0] = element;
+            ((ElementTreeNode)this.currentNode.Parent).pageElement.parseDelimiters[0] = element;
         }
 
         protected void menuSetTextEnd(System.Object sender, System.EventArgs args)
         {
-            ch = true;
+            scriptChanged = true;
             // update current element
-            global::x1.x9 element = new global::x1.PageTextElement(this.document.selection);
-            global::x1.x9 parent = ((ElementTreeNode)this.currentNode.Parent).x4;
+            PageElement element = new PageTextElement(this.document.selection);
+            PageElement parent = ((ElementTreeNode)this.currentNode.Parent).pageElement;
             // Only the text end delimiter is checked for lying inside the parent; the other three
             // setters do not check.
             if (!parent.IsElementInside(element))
@@ -779,11 +780,11 @@ namespace x2 {
                 MessageBox.Show("A parse delimiter must be inside the element. Please select again.", "Set Parse delimiter", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
-            element.cr = true;
-            element.x4 = this.currentNode.Text;
-            this.currentNode.x4 = element;
+            element.isParseEnd = true;
+            element.name = this.currentNode.Text;
+            this.currentNode.pageElement = element;
             // update parseEnd in parent node
-            ((ElementTreeNode)this.currentNode.Parent).x4.x12[1] = element;
+            ((ElementTreeNode)this.currentNode.Parent).pageElement.parseDelimiters[1] = element;
         }
 
         protected void menuSetAnchor(System.Object sender, System.EventArgs args)
@@ -794,11 +795,11 @@ namespace x2 {
                 return;
             }
 
-            ch = true;
-            global::x1.x9 anchor = null;
+            scriptChanged = true;
+            PageElement anchor = null;
             bool notUnique;
             // notUnique only warns; the returned list is still processed below.
-            global::x1.x5 list = global::x1.x9.CreateImageAnchor(this.document.selection, out notUnique);
+            ElementArray list = PageElement.CreateImageAnchor(this.document.selection, out notUnique);
             if (notUnique)
             {
                 MessageBox.Show("Cannot use this image as an anchor because the image is not unique on a page.", "Set Anchor", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -814,7 +815,7 @@ namespace x2 {
                     // Several images give "*" candidate nodes numbered from 0, e.g. three images
                     // give Anchor 0 to Anchor 2. Each is picked later by menuSelectAnchor.
                     ElementTreeNode anchorNode = new ElementTreeNode("*Anchor " + i, list[i], 2048L);
-                    anchorNode.x15 = 2048L;
+                    anchorNode.xtype = 2048L;
                     candidatesNode.Nodes.Add(anchorNode);
                 }
                 candidatesNode.Expand();
@@ -827,7 +828,7 @@ namespace x2 {
             else if (list.Count == 0)
             {
                 // No images in the selection falls back to a text anchor.
-                anchor = global::x1.x9.CreateTextAnchor(this.document.selection);
+                anchor = PageElement.CreateTextAnchor(this.document.selection);
             }
 
             if (anchor != null)
@@ -844,26 +845,26 @@ namespace x2 {
                     fieldNode = this.currentNode;
                 }
 
-                bool added = fieldNode.x4.AddAnchor(anchor);
+                bool added = fieldNode.pageElement.AddAnchor(anchor);
                 if (!added)
                 {
                     MessageBox.Show("Cannot set an anchor: this anchor will not be useful in navigating to the field", "Set Anchor", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
                 else
                 {
-                    fieldNode.x4.x16.x4 = "Anchor";
+                    fieldNode.pageElement.anchorElement.name = "Anchor";
 
-                    fieldNode.x15 |= 512L;
+                    fieldNode.xtype |= 512L;
                     fieldNode.SetIcon();
 
                     if (this.currentNode.Is(1024L))
                     {
                         // this was a candidate, so change text and flags
-                        this.currentNode.x4 = fieldNode.x4.x16;
+                        this.currentNode.pageElement = fieldNode.pageElement.anchorElement;
                     }
                     else
                     {
-                        ElementTreeNode anchorNode = new ElementTreeNode("Anchor", fieldNode.x4.x16, 1024L);
+                        ElementTreeNode anchorNode = new ElementTreeNode("Anchor", fieldNode.pageElement.anchorElement, 1024L);
                         fieldNode.Nodes.Add(anchorNode);
                         fieldNode.Expand();
                     }
@@ -876,24 +877,24 @@ namespace x2 {
 
         protected void menuSelectAnchor(System.Object sender, System.EventArgs args)
         {
-            ch = true;
+            scriptChanged = true;
             ElementTreeNode parentNode = (ElementTreeNode)this.currentNode.Parent;
-            bool added = parentNode.x4.AddAnchor(this.currentNode.x4);
+            bool added = parentNode.pageElement.AddAnchor(this.currentNode.pageElement);
             if (added)
             {
                 // All candidate nodes (2048) are removed, iterating backwards, once one is
                 // accepted, and so is the anchor node (1024) of an anchor it replaces.
                 for (int i = parentNode.Nodes.Count - 1; i >= 0; i--)
                 {
-                    if ((((ElementTreeNode)parentNode.Nodes[i]).x15 & (2048L | 1024L)) > 0)
+                    if ((((ElementTreeNode)parentNode.Nodes[i]).xtype & (2048L | 1024L)) > 0)
                     {
                         parentNode.Nodes[i].Remove();
                     }
                 }
 
-                parentNode.x4.x16.x4 = "Anchor";
-                ElementTreeNode newNode = new ElementTreeNode("Anchor", parentNode.x4.x16, 1024L);
-                parentNode.x15 |= 512L;
+                parentNode.pageElement.anchorElement.name = "Anchor";
+                ElementTreeNode newNode = new ElementTreeNode("Anchor", parentNode.pageElement.anchorElement, 1024L);
+                parentNode.xtype |= 512L;
                 parentNode.SetIcon();
                 parentNode.Nodes.Add(newNode);
             }
@@ -905,9 +906,9 @@ namespace x2 {
 
         protected void menuRemoveAnchor(System.Object sender, System.EventArgs args)
         {
-            ch = true;
-            global::x1.x9 anchor = this.currentNode.x4.x16;
-            this.currentNode.x15 &= ~512L;
+            scriptChanged = true;
+            PageElement anchor = this.currentNode.pageElement.anchorElement;
+            this.currentNode.xtype &= ~512L;
             this.currentNode.SetIcon();
 
             if (anchor != null)
@@ -916,14 +917,14 @@ namespace x2 {
                 {
                     // Only the first child whose element equals the anchor is removed; parse nodes
                     // have no element.
-                    if (anchor.Equals(((ElementTreeNode)this.currentNode.Nodes[i]).x4))
+                    if (anchor.Equals(((ElementTreeNode)this.currentNode.Nodes[i]).pageElement))
                     {
                         this.currentNode.Nodes[i].Remove();
                         break;
                     }
                 }
 
-                this.currentNode.x4.x16 = null;
+                this.currentNode.pageElement.anchorElement = null;
 
                 // refresh anchors, next link candidates
                 this.refreshNode.SetIcon();
@@ -937,8 +938,8 @@ namespace x2 {
             {
                 if (base.SelectedNode.Nodes.Count == 0 || MessageBox.Show("All children nodes will be deleted!", "Remove", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.OK)
                 {
-                    ch = true;
-                    ((ElementTreeNode)base.SelectedNode).x4.x3.Remove(((ElementTreeNode)base.SelectedNode).x4);
+                    scriptChanged = true;
+                    ((ElementTreeNode)base.SelectedNode).pageElement.parent.Remove(((ElementTreeNode)base.SelectedNode).pageElement);
                     base.SelectedNode.Remove();
 
                     // refresh anchors, next link candidates
@@ -950,10 +951,10 @@ namespace x2 {
         protected void menuShowAllMultiple(System.Object sender, System.EventArgs args)
         {
             Cursor.Current = Cursors.WaitCursor;
-            ch = true;
+            scriptChanged = true;
             // Show All recomputes all instances and rebuilds the whole tree, so nodes held before
             // are replaced.
-            this.currentNode.x4.CalculateAllMultiple();
+            this.currentNode.pageElement.CalculateAllMultiple();
             this.model.Calculate();
             this.model.Realize();
             Repopulate();
@@ -963,7 +964,7 @@ namespace x2 {
         protected void menuHideAllMultiple(System.Object sender, System.EventArgs args)
         {
             Cursor.Current = Cursors.WaitCursor;
-            ch = true;
+            scriptChanged = true;
             for (int i = this.currentNode.Nodes.Count - 1; i >= 0; i--)
             {
                 if (((ElementTreeNode)this.currentNode.Nodes[i]).Is(16L))
@@ -971,17 +972,17 @@ namespace x2 {
                     this.currentNode.Nodes.RemoveAt(i);
                 }
             }
-            // Clearing x14 switches the popup back to "Show All Multiple".
-            this.currentNode.x4.x14.Clear();
+            // Clearing multipleElements switches the popup back to "Show All Multiple".
+            this.currentNode.pageElement.multipleElements.Clear();
             Cursor.Current = Cursors.Default;
         }
 
         protected void menuPageMultiple(System.Object sender, System.EventArgs args)
         {
-            ch = true;
+            scriptChanged = true;
             if (this.currentNode.Is(8L))
             {
-                this.currentNode.x15 &= ~8L;
+                this.currentNode.xtype &= ~8L;
                 // setting navigation to null will remove collection and multiple flags from previous navigation set
                 this.model.SetNavigation(null);
 
@@ -991,10 +992,10 @@ namespace x2 {
             }
             else
             {
-                this.currentNode.x15 |= 8L;
+                this.currentNode.xtype |= 8L;
 
                 // add next page node
-                nextPageNode = new ElementTreeNode("Next Page", this.model.x6, 4096L);
+                nextPageNode = new ElementTreeNode("Next Page", this.model.navigationElement, 4096L);
                 this.currentNode.Nodes.Insert(0, nextPageNode);
                 this.currentNode.Expand();
             }
@@ -1004,12 +1005,12 @@ namespace x2 {
 
         protected void menuMultiple(System.Object sender, System.EventArgs args)
         {
-            ch = true;
-            // x0 is the node's multiple toggle, kept in step with flag 8.
-            if (this.currentNode.x0)
+            scriptChanged = true;
+            // isMultiple is the node's multiple toggle, kept in step with flag 8.
+            if (this.currentNode.isMultiple)
             {
-                this.currentNode.x0 = false;
-                this.currentNode.x15 &= ~8L;
+                this.currentNode.isMultiple = false;
+                this.currentNode.xtype &= ~8L;
                 for (int i = this.currentNode.Nodes.Count - 1; i >= 0; i--)
                 {
                     // Removes both repeated instances (16) and the second-instance node (16384).
@@ -1021,9 +1022,9 @@ namespace x2 {
             }
             else
             {
-                this.currentNode.x0 = true;
-                this.currentNode.x15 |= 8L;
-                this.currentNode.Nodes.Add(new ElementTreeNode("*Second instance of Multiple", this.currentNode.x4.x13, 16384L));
+                this.currentNode.isMultiple = true;
+                this.currentNode.xtype |= 8L;
+                this.currentNode.Nodes.Add(new ElementTreeNode("*Second instance of Multiple", this.currentNode.pageElement.prototype, 16384L));
                 this.currentNode.Expand();
             }
 
@@ -1032,22 +1033,22 @@ namespace x2 {
 
         protected void menuLink(System.Object sender, System.EventArgs args)
         {
-            ch = true;
+            scriptChanged = true;
             // The element is swapped in place in its owning list, so its position and its name are
             // kept.
-            int i = this.currentNode.x4.x3.IndexOf(this.currentNode.x4);
+            int i = this.currentNode.pageElement.parent.IndexOf(this.currentNode.pageElement);
             if (i != -1)
             {
-                global::x1.x9 clone;
+                PageElement clone;
                 if (this.currentNode.Is(65536L))
                 {
-                    clone = new global::x1.x9(this.currentNode.x4.x10);
-                    this.currentNode.x15 &= ~65536L;
+                    clone = new PageElement(this.currentNode.pageElement.range);
+                    this.currentNode.xtype &= ~65536L;
                 }
                 else
                 {
-                    clone = new global::x1.PageLinkElement(this.currentNode.x4);
-                    this.currentNode.x15 |= 65536L;
+                    clone = new PageLinkElement(this.currentNode.pageElement);
+                    this.currentNode.xtype |= 65536L;
                     // A link and parse cannot both be on; turning on the link turns parse off
                     // through menuParse.
                     if (this.currentNode.Is(64L))
@@ -1056,20 +1057,20 @@ namespace x2 {
                         this.menuParse(sender, args);
                     }
                 }
-                clone.x4 = this.currentNode.x4.x4;
-                this.currentNode.x4.x3[i] = clone;
-                this.currentNode.x4 = clone;
+                clone.name = this.currentNode.pageElement.name;
+                this.currentNode.pageElement.parent[i] = clone;
+                this.currentNode.pageElement = clone;
             }
             this.currentNode.SetIcon();
         }
 
         protected void menuParse(System.Object sender, System.EventArgs args)
         {
-            ch = true;
-            if (this.currentNode.x3)
+            scriptChanged = true;
+            if (this.currentNode.isParse)
             {
-                this.currentNode.x3 = false;
-                this.currentNode.x15 &= ~64L;
+                this.currentNode.isParse = false;
+                this.currentNode.xtype &= ~64L;
                 for (int i = this.currentNode.Nodes.Count - 1; i >= 0; i--)
                 {
                     // Delimiter nodes are found by their flags (128, 256), so the "*P Start" and
@@ -1079,12 +1080,12 @@ namespace x2 {
                         this.currentNode.Nodes[i].Remove();
                     }
                 }
-                this.currentNode.x4.Select();
+                this.currentNode.pageElement.Select();
             }
             else
             {
-                this.currentNode.x3 = true;
-                this.currentNode.x15 |= 64L;
+                this.currentNode.isParse = true;
+                this.currentNode.xtype |= 64L;
                 this.currentNode.Nodes.Add(new ElementTreeNode("*Parse Start", null, 128L));
                 this.currentNode.Nodes.Add(new ElementTreeNode("*Parse End", null, 256L));
                 this.currentNode.Expand();
@@ -1093,28 +1094,28 @@ namespace x2 {
             this.currentNode.SetIcon();
         }
 
-        private void showParse(global::x1.x9 element, ElementTreeNode node)
+        private void showParse(PageElement element, ElementTreeNode node)
         {
-            if (element.x7)
+            if (element.isParse)
             {
-                node.x3 = true;
-                node.x15 |= 64L;
+                node.isParse = true;
+                node.xtype |= 64L;
                 node.SetIcon();
 
-                global::x1.x9 ecs = null;
-                global::x1.x9 ece = null;
+                PageElement ecs = null;
+                PageElement ece = null;
 
-                // When several entries set x8 or cr, the last one wins.
-                foreach (global::x1.x9 ne in element.x12)
+                // When several entries set isParseStart or isParseEnd, the last one wins.
+                foreach (PageElement ne in element.parseDelimiters)
                 {
                     if (ne != null)
                     {
-                        if (ne.x8)
+                        if (ne.isParseStart)
                         {
                             ecs = ne;
                         }
 
-                        if (ne.cr)
+                        if (ne.isParseEnd)
                         {
                             ece = ne;
                         }
@@ -1126,42 +1127,42 @@ namespace x2 {
             }
         }
 
-        private void showGroup(global::x1.x9 element, ElementTreeNode node)
+        private void showGroup(PageElement element, ElementTreeNode node)
         {
-            if (element.x6)
+            if (element.isGroup)
             {
-                foreach (global::x1.x9 ne in element.x11)
+                foreach (PageElement ne in element.groupElements)
                 {
-                    ElementTreeNode newNode = new ElementTreeNode(ne.x4, ne, 2L | (ne.GetLink() ? 65536L : 0L));
+                    ElementTreeNode newNode = new ElementTreeNode(ne.name, ne, 2L | (ne.GetLink() ? 65536L : 0L));
                     node.Nodes.Add(newNode);
                     this.showParse(ne, newNode);
                 }
             }
         }
 
-        private void showMultiple(global::x1.x9 element, ElementTreeNode node)
+        private void showMultiple(PageElement element, ElementTreeNode node)
         {
-            if (element.x5)
+            if (element.isMultiple)
             {
                 // set multiple template
-                node.x15 |= 8L;
+                node.xtype |= 8L;
                 node.SetIcon();
 
-                if (element.x13 != null)
+                if (element.prototype != null)
                 {
-                    ElementTreeNode child2M = new ElementTreeNode(element.x13.x4, element.x13, 16384L);
+                    ElementTreeNode child2M = new ElementTreeNode(element.prototype.name, element.prototype, 16384L);
                     node.Nodes.Add(child2M);
-                    this.showGroup(element.x13, child2M);
+                    this.showGroup(element.prototype, child2M);
                 }
 
-                if (element.x14 != null)
+                if (element.multipleElements != null)
                 {
                     int i = 0;
-                    foreach (global::x1.x9 ne in element.x14)
+                    foreach (PageElement ne in element.multipleElements)
                     {
                         i++;
                         // Instance labels are numbered from 1, e.g. "Price 1", "Price 2".
-                        ElementTreeNode newNode = new ElementTreeNode(ne.x4 + " " + i, ne, 16L);
+                        ElementTreeNode newNode = new ElementTreeNode(ne.name + " " + i, ne, 16L);
                         node.Nodes.Add(newNode);
                         this.showGroup(ne, newNode);
                         // Marks each instance subtree with type 32 after its children are added.
@@ -1171,13 +1172,13 @@ namespace x2 {
             }
         }
 
-        private void showAnchor(global::x1.x9 element, ElementTreeNode node)
+        private void showAnchor(PageElement element, ElementTreeNode node)
         {
-            if (element.x16 != null)
+            if (element.anchorElement != null)
             {
-                ElementTreeNode anchorNode = new ElementTreeNode("Anchor", element.x16, 1024L);
+                ElementTreeNode anchorNode = new ElementTreeNode("Anchor", element.anchorElement, 1024L);
                 node.Nodes.Add(anchorNode);
-                node.x15 |= 512L;
+                node.xtype |= 512L;
             }
         }
 
@@ -1193,32 +1194,32 @@ namespace x2 {
                 base.BeginUpdate();
 
                 base.Nodes.Clear();
-                // The root carries flag 32768 and, when the model has x6, also flag 8, so the
-                // popup's "Multiple" item on the root shows as checked exactly when a next page
-                // node exists.
-                this.pageNode = new ElementTreeNode("*Page", null, 32768L | (this.model.x6 != null ? 8L : 0L));
+                // The root carries flag 32768 and, when the model has a navigationElement, also
+                // flag 8, so the popup's "Multiple" item on the root shows as checked exactly when
+                // a next page node exists.
+                this.pageNode = new ElementTreeNode("*Page", null, 32768L | (this.model.navigationElement != null ? 8L : 0L));
                 this.refreshNode = this.pageNode;
-                this.pageNode.x5 = this.model;
+                this.pageNode.model = this.model;
                 base.Nodes.Add(this.pageNode);
                 nextPageNode = null;
                 // add next page node
-                if (this.model.x6 != null)
+                if (this.model.navigationElement != null)
                 {
                     // The next page node is inserted at index 0 so it stays first, above the field
                     // nodes added by the loop below.
-                    nextPageNode = new ElementTreeNode("Next Page", this.model.x6, 4096L);
+                    nextPageNode = new ElementTreeNode("Next Page", this.model.navigationElement, 4096L);
                     this.pageNode.Nodes.Insert(0, nextPageNode);
-                    if (this.model.x7 != null)
+                    if (this.model.nextpageElementsArray != null)
                     {
                         string v;
-                        foreach (global::x1.x9 ntv in this.model.x7)
+                        foreach (PageElement ntv in this.model.nextpageElementsArray)
                         {
-                            // Candidate labels fall back to "Image" when x10 is null or its text
+                            // Candidate labels fall back to "Image" when range is null or its text
                             // is empty, and line breaks are stripped so a multi-line link text
                             // fits on one tree line. The same rule is repeated in
                             // menuSetNavigation and menuSelectNavigationLink, so change all of
                             // them together.
-                            v = ntv.x10 == null ? "" : ntv.x10.text;
+                            v = ntv.range == null ? "" : ntv.range.text;
                             if (v == null || v == "")
                             {
                                 v = "Image";
@@ -1232,18 +1233,18 @@ namespace x2 {
                         }
                     }
 
-                    if (this.model.x6.x16 != null)
+                    if (this.model.navigationElement.anchorElement != null)
                     {
-                        nextPageNode.Nodes.Add(new ElementTreeNode("Anchor", this.model.x6.x16, 1024L));
-                        nextPageNode.x15 |= 512L;
+                        nextPageNode.Nodes.Add(new ElementTreeNode("Anchor", this.model.navigationElement.anchorElement, 1024L));
+                        nextPageNode.xtype |= 512L;
                     }
                 }
 
-                foreach (global::x1.x9 e in this.model.x5)
+                foreach (PageElement e in this.model.elements)
                 {
                     // Flag 4 marks a group and 2 a field; 65536 is added when the element reports
                     // a link.
-                    ElementTreeNode node = new ElementTreeNode(e.x4, e, (e.x6 ? 4L : 2L) | (e.GetLink() ? 65536L : 0L));
+                    ElementTreeNode node = new ElementTreeNode(e.name, e, (e.isGroup ? 4L : 2L) | (e.GetLink() ? 65536L : 0L));
                     this.pageNode.Nodes.Add(node);
                     // Children are added in a fixed order: group members, then multiple nodes,
                     // then parse delimiters, then the anchor.
