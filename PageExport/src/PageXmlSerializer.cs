@@ -403,9 +403,8 @@ public partial class PageXmlSerializer
                         }
                      }
 
-                     // Type.GetType("System.String") is typeof(string), so ToArray yields real
-                     // string arrays for the cast.
-                     recordedPath.AddLeg((string[])names.ToArray(Type.GetType("System.String")),(string[])values.ToArray(Type.GetType("System.String")),((submitName==null)?null:submitName.InnerText),((submitHtml==null)?null:submitHtml.InnerText));
+                     // ToArray with typeof(string) yields real string arrays for the cast.
+                     recordedPath.AddLeg((string[])names.ToArray(typeof(string)),(string[])values.ToArray(typeof(string)),((submitName==null)?null:submitName.InnerText),((submitHtml==null)?null:submitHtml.InnerText));
                   }
                }
             }
@@ -464,10 +463,7 @@ public partial class PageXmlSerializer
       resultWriter.WriteStartDocument();
       resultWriter.WriteStartElement(SnapshotTag);
          // save the current eyeon version in the document XML
-         Assembly dllAssembly = Assembly.GetExecutingAssembly();
-         AssemblyName anmAssemblyName = dllAssembly.GetName();
-         System.Version anmAssemblyVersion = anmAssemblyName.Version;
-         string version = anmAssemblyVersion.ToString();
+         string version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 
          resultWriter.WriteElementString(VersionTag,version);
          DateTime dt=DateTime.Now;

@@ -126,12 +126,12 @@ namespace GalroNex.Common
 			// which case its element is omitted.
 			if (parseElement.parseDelimiters[0]!=null)
 			{
-				PageElement parseStart = (PageElement) parseElement.parseDelimiters[0];
+				PageElement parseStart = parseElement.parseDelimiters[0];
 				writeParseDelimiter(writer, TAG_START, parseStart);
 			}
 			if (parseElement.parseDelimiters[1]!=null)
 			{
-				PageElement parseEnd = (PageElement) parseElement.parseDelimiters[1];
+				PageElement parseEnd = parseElement.parseDelimiters[1];
 				writeParseDelimiter(writer, TAG_END, parseEnd);
 			}
 			writer.WriteEndElement();
@@ -215,7 +215,7 @@ namespace GalroNex.Common
 				// Every step must have a seqno child. A step going up has no tag child (writeSteps
 				// leaves an empty tag out) and gets an empty tag back.
 				XmlNode tagNode = sn.SelectSingleNode( TAG_TAG );
-				Step stp = new Step(tagNode==null?"":tagNode.InnerXml, (int) XmlConvert.ToInt16( sn.SelectSingleNode( TAG_SEQNO ).InnerXml ) );
+				Step stp = new Step(tagNode==null?"":tagNode.InnerXml, XmlConvert.ToInt16( sn.SelectSingleNode( TAG_SEQNO ).InnerXml ) );
 				pe.steps.Add( stp );			
 			}
 			// Only link and plain elements carry parse delimiters and anchors. Reading them calls
@@ -294,8 +294,6 @@ namespace GalroNex.Common
 
 		public static PageModel[] readXML(string fileName)
 		{
-			PageModel model = new PageModel();
-
 			// now open and read the file
 			XmlDocument doc = new XmlDocument();
 			// No external DTDs or entities are fetched while the document loads.
@@ -379,8 +377,8 @@ namespace GalroNex.Common
 								}
 								// ToArray with the String type builds a real string[], so the cast
 								// succeeds.
-								recordedPath.AddLeg((string[]) inptNames.ToArray(Type.GetType("System.String")),
-									(string[]) inptValues.ToArray(Type.GetType("System.String")),
+								recordedPath.AddLeg((string[]) inptNames.ToArray(typeof(string)),
+									(string[]) inptValues.ToArray(typeof(string)),
 									legSubmitName==null?null:legSubmitName.InnerText,
 									legSubmitHtml==null?null:legSubmitHtml.InnerText);
 							}
@@ -396,7 +394,7 @@ namespace GalroNex.Common
 		}
 
 		private static void printXmlNode(XmlNode node, string indent) {
-			System.Xml.XmlNodeList list = node.ChildNodes;
+			XmlNodeList list = node.ChildNodes;
 			if (list!=null)
 				foreach(XmlNode child in list) {
 					printXmlNode(child,indent+" ");

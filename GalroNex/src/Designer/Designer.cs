@@ -276,7 +276,6 @@ namespace GalroNex.Designer
 			}
 			catch (Exception ex)
 			{
-				Exception qq = ex.InnerException;
 				// The failure is shown before the program ends.
 				MessageBox.Show(ex.Message, "GalroNex Designer", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
@@ -320,8 +319,7 @@ namespace GalroNex.Designer
 		// Chooses context menu to show based on mode and hit element.
 		protected override System.Windows.Forms.ContextMenu GetContextMenu(System.Drawing.Point p, IHTMLElement element)
 		{
-			object o = axWebBrowser.Document;
-			IHTMLDocument2 document = (IHTMLDocument2) o;
+			IHTMLDocument2 document = (IHTMLDocument2) axWebBrowser.Document;
 
 			if (currentMode == MODE_DESIGNING)
 			{
@@ -667,8 +665,7 @@ namespace GalroNex.Designer
 			//to recording mode. The best way is to use the Document property of the 
 			//Web form control. It is initialized after FrameBeforeNavigate method
 			//was called.
-			object o = axWebBrowser.Document;
-			IHTMLDocument2 document = (IHTMLDocument2) o;
+			IHTMLDocument2 document = (IHTMLDocument2) axWebBrowser.Document;
 
 			Cancel = BeforeNavigateProcessing(document, URL, Flags, TargetFrameName, PostData, Headers);
 		}
@@ -937,7 +934,7 @@ namespace GalroNex.Designer
 					IHTMLFramesCollection2 framesCollection = documentObject.frames;
 					for (int i = 0; i < framesCollection.length; i++)
 					{
-						object varIndex = (object)i;
+						object varIndex = i;
 
 						// Get window from frame. What about IFRAMES?
 						window = (IHTMLWindow2)framesCollection.item(ref varIndex);
@@ -990,29 +987,29 @@ namespace GalroNex.Designer
 			AddVariant();
 		}
 
-		// Overrides IEControlKeyBinder method of base class.
+		// Overrides the BrowserHost method.
 		public override bool OnControlKey(int key)
 		{
 			// Key codes are the ASCII values of the uppercase letters: 79 'O', 78 'N', 65 'A', 83
 			// 'S'.
-			if (key == 79)	// ctrl-O
+			if (key == (int)Keys.O)	// ctrl-O
 			{
 				menuOpen_Click(null, null);
 				return true;
 			}
-			if (key == 78)	// ctrl-N
+			if (key == (int)Keys.N)	// ctrl-N
 			{
 				menuNew_Click(null, null);
 				return true;
 			}
-			if (key == 65)	// ctrl-A
+			if (key == (int)Keys.A)	// ctrl-A
 			{
 				// Ctrl-A goes through menuSaveAs_Click, which forwards to the same save handler as
 				// Ctrl-S.
 				menuSaveAs_Click(null, null);
 				return true;
 			}
-			if (key == 83)	// ctrl-S
+			if (key == (int)Keys.S)	// ctrl-S
 			{
 				menuSave_Click(null, null);
 				return true;

@@ -69,8 +69,7 @@ namespace GalroNex.Designer {
         /// </summary>
         internal void onDocumentComplete(bool documentWithModel)
         {
-            object o = this.browser.Document;
-            this.document = (IHTMLDocument2)o;
+            this.document = (IHTMLDocument2)this.browser.Document;
             this.model.doc = this.document;
             if (documentWithModel)
             {

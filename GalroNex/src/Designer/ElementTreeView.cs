@@ -71,8 +71,7 @@ namespace GalroNex.Designer
 
 		internal void onDocumentComplete(bool documentWithModel)
 		{
-			object obj = _webBrowser1.Document;
-			_currentDocument=(IHTMLDocument2)obj;
+			_currentDocument=(IHTMLDocument2)_webBrowser1.Document;
 			if(documentWithModel)
 			{
 				// All variants are bound to the newly loaded document and realized before the
@@ -206,7 +205,7 @@ namespace GalroNex.Designer
 		{
 			PageElement myelement=null;
 			PageElement el_curr=null;
-			PageElement el=null;;
+			PageElement el=null;
 			try
 			{
 				if(_currentDocument.selection.type != "None")
@@ -482,8 +481,7 @@ namespace GalroNex.Designer
                 _navigationNode.Nodes.RemoveAt(_navigationNode.Nodes.Count - 1);
 			foreach(PageElement el in _currentModel.nextpageElementsArray)
 			{
-				var text1 = el.range == null ? "" : el.range.text;
-				string name = text1;
+				string name = el.range == null ? "" : el.range.text;
 				if(name == null || name == "") 
                     name = "Image";
 				else name=name.Replace("\n","").Replace("\r","");
@@ -522,8 +520,7 @@ namespace GalroNex.Designer
 				}
 				foreach(PageElement el in _currentModel.nextpageElementsArray)
 				{
-					var text1 = el.range == null ? "" : el.range.text;
-					string name = text1;
+					string name = el.range == null ? "" : el.range.text;
 					if(name == null || name == "") 
 						name = "Image";
 					else name=name.Replace("\n","").Replace("\r","");
@@ -542,8 +539,7 @@ namespace GalroNex.Designer
                         _navigationNode.Nodes.Clear();
                         foreach (PageElement el in _currentModel.nextpageElementsArray)
                         {
-                            var text1 = el.range == null ? "" : el.range.text;
-                            string name = text1;
+                            string name = el.range == null ? "" : el.range.text;
                             if (name == null || name == "")
                                 name = "Image";
                             else name = name.Replace("\n", "").Replace("\r", "");
@@ -565,7 +561,7 @@ namespace GalroNex.Designer
 		protected void menuSetMultiple(Object sender, System.EventArgs args)
 		{
 			scriptChanged=true;
-			PageElement cur=new PageElement(_currentDocument.selection);;
+			PageElement cur=new PageElement(_currentDocument.selection);
 			PageElement parent=((ElementTreeNode)selectedNode.Parent).pageElement;
 			// A second instance that is the same DOM element as its parent adds nothing, so it is
 			// refused.
@@ -1019,8 +1015,7 @@ namespace GalroNex.Designer
 				{
 					foreach(PageElement el in _currentModel.nextpageElementsArray)
 					{
-						var text1 = el.range == null ? "" : el.range.text;
-						string name = text1;
+						string name = el.range == null ? "" : el.range.text;
 						if(name == null || name == "") 
                             name = "Image";
 						else name=name.Replace("\n","").Replace("\r","");

@@ -199,10 +199,10 @@ namespace GalroNex.Designer
 		{
 			this.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
 				| System.Windows.Forms.AnchorStyles.Right);
-			this.SelectedIndexChanged += new System.EventHandler(this.list);
+			this.SelectedIndexChanged += new System.EventHandler(this.FieldsListView_SelectedIndexChanged);
 		}
 
-		private void list(object sender, EventArgs e)
+		private void FieldsListView_SelectedIndexChanged(object sender, EventArgs e)
 		{
 		}
     }

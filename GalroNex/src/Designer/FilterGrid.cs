@@ -16,10 +16,10 @@ namespace GalroNex.Designer
     public partial class FilterGrid : DataGrid
     {
 		FilterDataTable filterTable;
-		DataGridBoolColumn bCol;
-		DataGridTextBoxColumn col1;
-		DataGridTextBoxColumn col2;
-		DataGridTextBoxColumn col3;
+		DataGridBoolColumn colNumeric;
+		DataGridTextBoxColumn colName;
+		DataGridTextBoxColumn colOperation;
+		DataGridTextBoxColumn colValue;
 		ComboBox comboOperation;
 		ComboBox comboName;
         int      currentCol =0 , currentRow=0  ;
@@ -211,25 +211,25 @@ namespace GalroNex.Designer
 				comboOperation.Dock          = DockStyle.Fill;
 				comboOperation.KeyDown+=new KeyEventHandler(ComboKeyDown);
                           
-				bCol = (DataGridBoolColumn)this.TableStyles[0].GridColumnStyles[1];
-				col1 = (DataGridTextBoxColumn)this.TableStyles[0].GridColumnStyles[2];
-				col2 = (DataGridTextBoxColumn)this.TableStyles[0].GridColumnStyles[3];
-				col3 = (DataGridTextBoxColumn)this.TableStyles[0].GridColumnStyles[4];
+				colNumeric = (DataGridBoolColumn)this.TableStyles[0].GridColumnStyles[1];
+				colName = (DataGridTextBoxColumn)this.TableStyles[0].GridColumnStyles[2];
+				colOperation = (DataGridTextBoxColumn)this.TableStyles[0].GridColumnStyles[3];
+				colValue = (DataGridTextBoxColumn)this.TableStyles[0].GridColumnStyles[4];
                           
                           
-				bCol.AllowNull     = false;
+				colNumeric.AllowNull     = false;
 
 				// The combos sit inside the cell text boxes. OnGotFocus brings them to the front
 				// and OnComboLeave writes the chosen text back to the cell.
-				col1.TextBox.Controls.Add(comboName);
-				col2.TextBox.Controls.Add(comboOperation);
+				colName.TextBox.Controls.Add(comboName);
+				colOperation.TextBox.Controls.Add(comboOperation);
 
 				comboName.Leave        += new EventHandler(OnComboLeave);
 				comboOperation.Leave   += new EventHandler(OnComboLeave);
 	
-				col1.TextBox.GotFocus  += new EventHandler(OnGotFocus);
-				col2.TextBox.GotFocus  += new EventHandler(OnGotFocus);
-				col3.TextBox.GotFocus   += new EventHandler(OnGotFocus);
+				colName.TextBox.GotFocus  += new EventHandler(OnGotFocus);
+				colOperation.TextBox.GotFocus  += new EventHandler(OnGotFocus);
+				colValue.TextBox.GotFocus   += new EventHandler(OnGotFocus);
 
                 this.Enabled = fields!=null && fields.Length>0;
 			}
