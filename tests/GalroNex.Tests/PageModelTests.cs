@@ -62,7 +62,7 @@ namespace GalroNex.Tests
 		{
 			ElementTreeView tree = new ElementTreeView();
 			tree.models = models;
-			tree.currentModel = 0;
+			tree.currentVariant = 0;
 			return tree;
 		}
 
@@ -158,7 +158,7 @@ namespace GalroNex.Tests
 			Assert.Equal("Row.Name", Row(new FieldsListView { PageModel = model }, 0)[0]);
 			model.doc = Load(SHOP.Replace("<table>", "<table><tr><td>Doohickey</td><td>1.00 EUR</td></tr>"));
 			model.Realize();
-			tree.currentModel = 0;
+			tree.currentVariant = 0;
 			Assert.Equal(new[] { "Doohickey", "Widget", "Gadget", "Gizmo" }, group.multipleElements.Cast<PageElement>().Select(i => i.groupElements[0].text));
 			Assert.Equal("Row 4", tree.Nodes[0].Nodes[0].Nodes[6].Text);
 		}
@@ -283,7 +283,7 @@ namespace GalroNex.Tests
 			PageModel first = Model(SHOP), second = Model(SHOP);
 			first.SetNavigation(new PageElement(Select(first.doc, "Next")));
 			ElementTreeView tree = Tree(first, second);
-			tree.currentModel = 1;
+			tree.currentVariant = 1;
 			Select(second.doc, "Next");
 
 			typeof(ElementTreeView).GetMethod("SetNavigation", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, null);

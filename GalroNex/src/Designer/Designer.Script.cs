@@ -60,7 +60,7 @@ namespace GalroNex.Designer
 					treeView.onDocumentComplete(withModel);
 					// The tree shows the first variant after realizing them all: back to the one shown.
 					if (withModel)
-						treeView.currentModel = currentVariant;
+						treeView.currentVariant = currentVariant;
 					ShowValues();
 				}
 			}
@@ -326,7 +326,7 @@ namespace GalroNex.Designer
 			groupObject = groupObjects[index];
 			for (int i = 0; i < variantLinks.Length; i++)
 				variantLinks[i].LinkColor = i == index ? System.Drawing.Color.Red : System.Drawing.Color.Blue;
-			treeView.currentModel = index;
+			treeView.currentVariant = index;
 			ShowValues();
 		}
 

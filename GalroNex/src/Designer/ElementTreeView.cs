@@ -27,14 +27,14 @@ namespace GalroNex.Designer
 		/// index is not range checked, so it must lie within the models array. When no models are
 		/// set, the current model becomes null and Repopulate leaves the tree empty.
 		/// </summary>
-		public int currentModel{set{_model=value;
-			if(_models!=null) {_currentModel=_models[_model];_currentDocument=_currentModel.doc;}
+		public int currentVariant{set{_variant=value;
+			if(_models!=null) {_currentModel=_models[_variant];_currentDocument=_currentModel.doc;}
 			else _currentModel=null;
 			Repopulate();}}
 		public bool scriptChanged=false;
 		private bool prepareNavigation=false;
 
-		private int _model=0;
+		private int _variant=0;
 		private ElementTreeNode selectedNode=null;
 		private ElementTreeNode _variantNode=null;
 		private ElementTreeNode _pageNode=null;
@@ -352,7 +352,7 @@ namespace GalroNex.Designer
 					// variant also removes the matching element from every other variant (see
 					// menuDelete), so the first variant sets the shape that the other variants
 					// share.
-					if(_model==0)
+					if(_variant==0)
 					{
 						MenuItem setrename=new MenuItem("Rename", new EventHandler(this.menuRename),Shortcut.F2);
 						menu.MenuItems.Add(setrename);
