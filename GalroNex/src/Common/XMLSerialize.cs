@@ -324,11 +324,10 @@ namespace GalroNex.Common
 				return models;
 			} else {
 				// this is an old file without variants
-				PageModel model2 = ReadVariant(doc.DocumentElement);
 				// A file without variant elements is read as one variant from its root, so callers
 				// always get an array of at least one model.
 				PageModel[] models = new PageModel[1];
-				models[0] = model2;
+				models[0] = ReadVariant(doc.DocumentElement);
 				return models;
 			}
 		}
