@@ -990,8 +990,8 @@ namespace GalroNex.Designer
 		// Overrides the BrowserHost method.
 		public override bool OnControlKey(int key)
 		{
-			// Key codes are the ASCII values of the uppercase letters: 79 'O', 78 'N', 65 'A', 83
-			// 'S'.
+			// The key is the letter's virtual-key code, the Keys value of the same name (the ASCII
+			// value of the uppercase letter).
 			if (key == (int)Keys.O)	// ctrl-O
 			{
 				menuOpen_Click(null, null);
